@@ -1,0 +1,6 @@
+namespace Pelrovel.im.Application.Messages.InboxMessages
+{
+    public class GuideRefreshMessage
+    {
+    }
+}

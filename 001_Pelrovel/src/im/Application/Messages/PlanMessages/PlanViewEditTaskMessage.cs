@@ -1,0 +1,7 @@
+namespace Pelrovel.im.Application.Messages.PlanMessages
+{
+    public class PlanViewEditTaskMessage
+    {
+        public bool IsEdit { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Pelrovel.im.ViewModel;
+
+namespace Pelrovel.im.Application.Messages
+{
+    public class RefreshProjectMessage
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pelrovel.im.Messages
+{
+    public class GoBackToParentMessage
+    {
+        public string param { get; set; }
+    }
+}

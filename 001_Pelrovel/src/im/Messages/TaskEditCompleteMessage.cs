@@ -1,0 +1,7 @@
+namespace Pelrovel.im.Messages
+{
+    public class TaskEditCompleteMessage
+    {
+        public string param { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+using System.ComponentModel;
+
+namespace Pelrovel.im.View
+{
+    public class SelectionItem : INotifyPropertyChanged
+    {
+        private bool _isSelectd;
+
+        public string Name { get; set; }
+
+        public bool IsSelected
+        {
+            get
+            {
+                return _isSelectd;
+            }
+            set
+            {
+                if (_isSelectd != value)
+                {
+                    _isSelectd = value;
+
+                    if (null != PropertyChanged)
+
+                        PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
+                }
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

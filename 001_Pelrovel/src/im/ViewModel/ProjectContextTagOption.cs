@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Pelrovel.im.ViewModel
+{
+    /// <summary>
+    /// 指定项目、情景、标签的选项类
+    /// </summary>
+    public class ProjectContextTagOption : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private bool _isSelected;
+        public bool IsSelected
+        {
+            get
+            {
+                return _isSelected;
+            }
+            set
+            {
+                if (_isSelected != value)
+                {
+                    _isSelected = value;
+                    if (PropertyChanged != null)
+                        PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
+                }
+            }
+        }
+
+        public string Name
+        {
+            get;
+            set;
+        }
+
+        public static void MoveNextItem(IList<ProjectContextTagOption> list)
+        {
+            var current = list.FirstOrDefault(p => p.IsSelected);
+            if (current != null)
+            {
+                current.IsSelected = false;
+                var index = list.IndexOf(current);
+                index = (index + 1) % list.Count;
+                list[index].IsSelected = true;
+            }
+        }
+
+        public static void MovePrevItem(IList<ProjectContextTagOption> list)
+        {
+            var current = list.FirstOrDefault(p => p.IsSelected);
+            if (current != null)
+            {
+                current.IsSelected = false;
+                var index = list.IndexOf(current);
+                index--;
+                if (index < 0)
+                {
+                    index = list.Count - 1;
+                }
+                list[index].IsSelected = true;
+            }
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * Empty message type that carries no data, so its type alone is the signal.
+ */
+namespace Ralvinia.Resources.Messages
+{
+    public class HideSubtaskPopupMessage
+    {
+    }
+}
