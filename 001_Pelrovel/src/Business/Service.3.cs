@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Windows.Threading;
-using Pelrovel.Business.ImportHandler;
 using Pelrovel.Business.Model;
 using Pelrovel.DataAccess;
-using Pelrovel.Business.Message;
 using GalaSoft.MvvmLight.Messaging;
 using System.Linq;
 

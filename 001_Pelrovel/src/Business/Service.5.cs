@@ -5,9 +5,7 @@ using System.Data.Objects;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Pelrovel.DataAccess;
-using Pelrovel.DataAccess.Exception;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.Util;
 using NLog;
 
 namespace Pelrovel.Business

@@ -43,8 +43,8 @@ namespace Pelrovel.Business
                 TContext ctx = LoadContextByUUID(uuid, db);
                 if (ctx != null)
                 {
-                    ctx.DeletedAt = Util.DateUtils.Now();
-                    ctx.UpdatedAt = Util.DateUtils.Now();
+                    ctx.DeletedAt = Pelrovel.DataAccess.Util.DateUtils.Now();
+                    ctx.UpdatedAt = Pelrovel.DataAccess.Util.DateUtils.Now();
                     db.ObjectStateManager.ChangeObjectState(ctx, EntityState.Modified);
                     db.SaveChanges();
                     OpLogContext(uuid, OpType.delete);

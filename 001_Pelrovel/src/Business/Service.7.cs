@@ -1,4 +1,3 @@
-using Pelrovel.business.Configuration;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im;

@@ -25,8 +25,6 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Windows.Media.Animation;
 using Pelrovel.Business;
-using Pelrovel.im.Tools;
-using Pelrovel.Business.Infrastructure;
 using System.IO.IsolatedStorage;
 using Ralvinia.Resources.Controls;
 using Pelrovel.Business.Model;
@@ -39,12 +37,9 @@ using Pelrovel.im.Presentation.View.Review;
 using Pelrovel.im.Application.Messages;
 using Pelrovel.im.Application;
 using Pelrovel.im.Application.Messages.PlanMessages;
-using Pelrovel.Business.View;
 using Pelrovel.im.Application.Messages.ReviewingMessage;
 using Pelrovel.im.Model;
 using Pelrovel.Business.Util;
-using Ralvinia.Resources.Controls.RightDrawer;
-using Pelrovel.Business.Entity;
 using System.Windows.Media.Media3D;
 
 namespace Pelrovel.im

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.VisualBasic.ApplicationServices;
-using GalaSoft.MvvmLight.Messaging;
 
 namespace Pelrovel.im
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.im.Resources;
 using System.Windows;
 
 namespace Pelrovel.Business.Model

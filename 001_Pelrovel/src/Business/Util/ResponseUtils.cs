@@ -3,7 +3,6 @@
  * order and returns the text App.Message gives for the key of the first check that matches.
  */
 using Pelrovel.im;
-using Pelrovel.im.Domain.Service.Dto;
 
 namespace Pelrovel.Business.Util
 {

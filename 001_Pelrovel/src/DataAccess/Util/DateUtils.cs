@@ -11,7 +11,7 @@ using System;
 
 namespace Pelrovel.DataAccess.Util
 {
-    public class DateUtils
+    public static class DateUtils
     {
         /// <summary>
         /// Box keys are matched with string.Equals, which is ordinal and case-sensitive, by
@@ -44,7 +44,7 @@ namespace Pelrovel.DataAccess.Util
         /// Keeps year, month and day and drops the time of day. The new value always has Kind
         /// Unspecified, whatever the input's Kind was.
         /// </summary>
-        public static DateTime GetYMD(DateTime dt)
+        public static DateTime GetYMD(this DateTime dt)
         {
             return new DateTime(dt.Year, dt.Month, dt.Day, 0, 0, 0);
         }
@@ -346,7 +346,7 @@ namespace Pelrovel.DataAccess.Util
         /// </summary>
         /// <param name="dt"></param>
         /// <returns></returns>
-        public static long TotalMilliseconds(DateTime dt)
+        public static long TotalMilliseconds(this DateTime dt)
         {
             // MinValue is returned as 0 rather than as a large negative count, so an unset date is
             // stored as 0.

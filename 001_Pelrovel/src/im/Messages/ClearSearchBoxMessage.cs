@@ -19,4 +19,10 @@ namespace Pelrovel.im.Application.Messages
     {
         public NavigationBoxType type { get; set; }
     }
+
+    public enum NavigationBoxType
+    {
+        goal,
+        project
+    }
 }

@@ -1,4 +1,3 @@
-using Pelrovel.DataAccess.Object;
 using System;
 using System.Reflection;
 

@@ -14,11 +14,8 @@ using System.Windows.Threading;
 using Pelrovel.Business;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.Resources.Localization;
-using Pelrovel.UI;
 using Pelrovel.im.View;
 using System.Windows.Controls.Primitives;
-using Pelrovel.Core;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 

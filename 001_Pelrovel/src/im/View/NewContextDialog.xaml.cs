@@ -9,6 +9,7 @@ using Pelrovel.DataAccess;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Pelrovel.im.Model;
+using Box = Pelrovel.im.Model.Box;
 
 namespace Pelrovel.im.View
 {

@@ -31,7 +31,7 @@ namespace Pelrovel.im.View
             Logger.Debug(AppDomain.CurrentDomain.BaseDirectory + @"\Upgrade.exe");
             Process.Start(AppDomain.CurrentDomain.BaseDirectory + @"\Upgrade.exe",
                 RegistryOp.GetRegistry_UpgradeVersion());
-            Application.Current.Shutdown();
+            System.Windows.Application.Current.Shutdown();
             this.Close();
         }
 

@@ -10,7 +10,6 @@ using Pelrovel.DataAccess.Util;
 using Pelrovel.im.Model;
 using Pelrovel.im.ViewModel.ViewModelHelper;
 using Pelrovel.im.Messages;
-using Pelrovel.im.Util;
 
 namespace Pelrovel.im.ViewModel
 {

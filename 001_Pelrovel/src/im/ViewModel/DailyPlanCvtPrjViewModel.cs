@@ -7,6 +7,7 @@ using Pelrovel.im.Domain.Service;
 using Pelrovel.DataAccess;
 using Pelrovel.Business;
 using Pelrovel.DataAccess.Common;
+using Pelrovel.DataAccess.Util;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Pelrovel.Business.Util;

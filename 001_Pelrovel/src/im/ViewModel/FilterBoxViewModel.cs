@@ -5,7 +5,6 @@
 using System.Collections.Generic;
 using Pelrovel.DataAccess;
 using GalaSoft.MvvmLight.Command;
-using Pelrovel.im.Resource.i18n.Language;
 using Pelrovel.im.ViewModel.ViewModelHelper;
 using Pelrovel.im.Application.ViewModel.ViewModelHelper;
 namespace Pelrovel.im.ViewModel

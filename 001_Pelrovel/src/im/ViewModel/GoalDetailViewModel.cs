@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
 
-using Pelrovel.IModel.IViewModel;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Common;
 using Pelrovel.Business;

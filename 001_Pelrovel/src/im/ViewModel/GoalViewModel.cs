@@ -10,7 +10,6 @@ using NLog;
 using Pelrovel.DataAccess;
 using Pelrovel.im.Application.Messages;
 using GalaSoft.MvvmLight.Messaging;
-using Pelrovel.im.Application.Common;
 
 namespace Pelrovel.im.ViewModel {
     public class GoalViewModel : ViewModelBase {

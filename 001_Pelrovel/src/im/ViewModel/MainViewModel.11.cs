@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelrovel.im.Model;
-using Pelrovel.im.Properties;
 using Pelrovel.im.Utility;
 using Pelrovel.DataAccess;
 using Pelrovel.Business;

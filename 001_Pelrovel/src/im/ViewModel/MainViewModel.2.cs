@@ -20,7 +20,6 @@ using Pelrovel.im.Application.ViewModel.Setting;
 using System;
 using Pelrovel.im.View;
 using Pelrovel.im.Application.Messages;
-using Pelrovel.im.Communication;
 
 namespace Pelrovel.im.ViewModel
 {

@@ -12,7 +12,6 @@ using Pelrovel.im.Utility;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.View;
 using Pelrovel.DataAccess.Common;
-using Pelrovel.im.Utility.Helper;
 using Pelrovel.Business;
 using Pelrovel.Business.Model;
 using Pelrovel.im.Application.DateHelper;

@@ -20,20 +20,12 @@ using Pelrovel.Business;
 using Pelrovel.im.View;
 using Pelrovel.im.Application.ViewModel.ViewModelHelper;
 using Pelrovel.im.Application.ViewModel;
-using Pelrovel.im.Application.ViewModel.ViewModelHelper.Message;
 using Pelrovel.im.Model;
-using Pelrovel.im.Util;
 using Pelrovel.im.Messages;
 using Pelrovel.im.Application.Messages;
-using Pelrovel.Log;
 using Pelrovel.DataAccess.Common;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.im.View.CustomControl;
-using Pelrovel.im.Application.View;
-using Pelrovel.im.Util.Sync;
-using Pelrovel.im.Util.Startup;
 using Pelrovel.im.Application.ViewModel.Setting;
-using Pelrovel.im.Util.SoftwareInsights;
 
 namespace Pelrovel.im.ViewModel
 {

@@ -10,19 +10,15 @@ using System.Windows;
 using System.Windows.Threading;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Common;
-using Pelrovel.im.Application.Event;
-using Pelrovel.im.Application.Exceptions;
 using Pelrovel.im.Application.Messages;
 using Pelrovel.im.Application.ViewModel.ViewModelHelper;
 using Pelrovel.Business;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Pelrovel.im.Resources;
 using Pelrovel.im.ViewModel.ViewModelHelper;
 using NLog;
 using Pelrovel.im.ViewModel;
-using Pelrovel.im.Util;
 using Newtonsoft.Json;
 
 

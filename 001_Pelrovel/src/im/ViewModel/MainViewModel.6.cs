@@ -1,8 +1,6 @@
 using System.Net.NetworkInformation;
 using System.Windows.Threading;
 using Pelrovel.im.Application.ViewModel.ViewModelHelper;
-using Pelrovel.im.Windows;
-using Pelrovel.im.WPFResources.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.ComponentModel;
@@ -18,10 +16,8 @@ using System.Linq;
 using System.Windows;
 using NLog;
 using Pelrovel.Business.Util;
-using Pelrovel.im.Common;
 using System.Diagnostics;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.im.Mvvm.ViewModel;
 using Pelrovel.im.Utility;
 using Pelrovel.im.ViewModel.ViewModelHelper;
 namespace Pelrovel.im.ViewModel

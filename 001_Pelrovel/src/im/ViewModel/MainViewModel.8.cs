@@ -7,7 +7,6 @@ namespace Pelrovel.im.ViewModel
     using Pelrovel.DataAccess.Common;
     using Pelrovel.DataAccess.Util;
     using Pelrovel.im.View;
-    using Pelrovel.im.ViewModel.Logic;
     using Pelrovel.im.Utility;
     using Pelrovel.im.Application.ViewModel.ViewModelHelper;
     using Pelrovel.im.Model;

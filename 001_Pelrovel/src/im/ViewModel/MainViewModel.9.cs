@@ -827,7 +827,7 @@ namespace Pelrovel.im.ViewModel
         {
             return project.UUID.Equals(each.ProjectId);
         }
-        static bool IsThisContext(Task each, ContextItem context)
+        static bool IsThisContext(Task each, TContext context)
         {
             return context.UUID.Equals(each.ContextId);
         }

@@ -5,7 +5,6 @@
  * controls update once per real change.
  */
 using Pelrovel.im.Model;
-using Pelrovel.im.Repository;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;

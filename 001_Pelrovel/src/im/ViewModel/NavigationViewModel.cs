@@ -22,7 +22,6 @@ using Pelrovel.DataAccess.Common;
 using Pelrovel.Business;
 using Pelrovel.im.Model;
 using Pelrovel.im.ViewModel.ViewModelHelper;
-using View;
 using System.Windows;
 using Pelrovel.im.Messages;
 using RelayCommand = GalaSoft.MvvmLight.Command.RelayCommand;
@@ -1253,7 +1252,7 @@ namespace Pelrovel.im.ViewModel
             {
                 // Only the row whose DataType is "project" and whose UUID matches is removed from
                 // the main task list, and then the displayed collection is rebuilt from it.
-                _mainViewModel._taskList.RemoveAll(p => p.DataType == DataTypes.project.ToString() && p.UUID == arg.Box.UUID);
+                _mainViewModel._taskList.RemoveAll(p => p.DataType == Business.Model.DataType.project.ToString() && p.UUID == arg.Box.UUID);
                 _mainViewModel.InitTasksCollection();
             }
             catch (System.IndexOutOfRangeException)

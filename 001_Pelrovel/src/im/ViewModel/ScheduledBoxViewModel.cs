@@ -5,12 +5,9 @@ using Ralvinia.Resources.Controls;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.Model;
-using Pelrovel.DataAccess.Model;
-using Pelrovel.im.Resources;
 using GalaSoft.MvvmLight.Command;
 using Pelrovel.im.Utility;
 using Pelrovel.im.Messages;
-using Pelrovel.im.Service;
 using GalaSoft.MvvmLight.Messaging;
 
 

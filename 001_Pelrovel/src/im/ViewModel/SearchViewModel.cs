@@ -1,4 +1,3 @@
-using Pelrovel.business.Transform;
 using Pelrovel.Business;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;

@@ -8,8 +8,6 @@ using Pelrovel.DataAccess;
 using Pelrovel.Business;
 using Pelrovel.DataAccess.Util;
 using System.Windows;
-using Pelrovel.im.Service;
-using Ralvinia.Resources.Icons;
 
 namespace Pelrovel.im.ViewModel
 {

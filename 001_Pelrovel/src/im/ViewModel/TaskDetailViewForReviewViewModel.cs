@@ -6,13 +6,11 @@ namespace Pelrovel.im.ViewModel
     using Pelrovel.DataAccess.Common;
     using Pelrovel.DataAccess.Util;
     using Pelrovel.im;
-    using Pelrovel.im.App.Helpers;
     using Pelrovel.im.Application.DateHelper;
     using Pelrovel.im.Application.ViewModel.ViewModelHelper;
     using Pelrovel.im.Messages;
     using Pelrovel.im.Model;
     using Pelrovel.im.Utility;
-    using Pelrovel.im.Utility.Notification;
     using Pelrovel.im.ViewModel.ViewModelHelper;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;

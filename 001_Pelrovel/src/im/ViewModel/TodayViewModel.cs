@@ -14,23 +14,15 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Pelrovel.im.Model;
 using Ralvinia.Resources.Controls;
-using Pelrovel.im.ExtendClass;
 using Pelrovel.DataAccess;
-using Hardcodet.Wpf.TaskbarNotification.Interop;
 using GalaSoft.MvvmLight.Messaging;
-using Pelrovel.im.ViewModel.MessageDispatcher;
-using Pelrovel.im.ViewModel.Messages;
 using System.IO;
 using System.Security.Principal;
 using Pelrovel.DataAccess.Common;
-using Pelrovel.Util;
-using Pelrovel.im.RemoteService;
-using File = Pelrovel.DataAccess.File;
 using System.Windows;
 using Pelrovel.im.Utility;
 using Hardcodet.Wpf.TaskbarNotification;
 using Pelrovel.DataAccess.Util;
-using Pelrovel.DataAccess.Util.Extension;
 using System.Text.RegularExpressions;
 
 namespace Pelrovel.im.ViewModel
@@ -628,7 +620,7 @@ namespace Pelrovel.im.ViewModel
         {
             // With no today box in the cache an empty PopupCommand is returned; otherwise the
             // box's saved GroupBy is converted into a command.
-            Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "today");
+            DataAccess.Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "today");
             if (box == null)
             {
                 return new PopupCommand();

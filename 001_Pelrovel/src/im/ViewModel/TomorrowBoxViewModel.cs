@@ -1,5 +1,4 @@
 using Pelrovel.DataAccess;
-using Pelrovel.DataAccess.Model;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.Model;
 using Pelrovel.im.Utility;
@@ -92,7 +91,7 @@ namespace Pelrovel.im.ViewModel
         }
 
         protected override PopupCommand GetGroupByCommand() {
-            Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "tomorrow");
+            DataAccess.Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "tomorrow");
 
             if (box == null)
             {

@@ -1,7 +1,6 @@
 using Pelrovel.Business;
 using Pelrovel.Business.Util;
 using Pelrovel.im.Model;
-using Pelrovel.im.Services;
 using Pelrovel.im.Utility;
 using System;
 using System.Collections.Generic;
@@ -9,13 +8,8 @@ using System.Linq;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
 using Ralvinia.Resources.Controls;
-using Pelrovel.im.Doitservice;
 using NLog;
 using System.Threading;
-using Pelrovel.im.Utility.Analysis;
-using Pelrovel.DataAccess.SyncServer;
-using Ralvinia.Resources.Utils;
-using Pelrovel.im.Analysis;
 
 namespace Pelrovel.im.ViewModel
 {
@@ -89,7 +83,7 @@ namespace Pelrovel.im.ViewModel
 
         protected override PopupCommand GetGroupByCommand()
         {
-            Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "waiting");
+            DataAccess.Box box = MainViewModel.PelrovelCache.Boxes.FirstOrDefault(b => b.Type == "waiting");
             if (box == null)
             {
                 return new PopupCommand();

@@ -1,6 +1,4 @@
 using Pelrovel.im.Application.DBZapping.Zappings;
-using Pelrovel.im.Common;
-using Pelrovel.im.Common.Enum;
 using System;
 using System.Collections.Generic;
 using System.Data;

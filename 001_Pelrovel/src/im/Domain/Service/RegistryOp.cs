@@ -1,8 +1,6 @@
 using System.Linq;
 using Pelrovel.DataAccess;
-using Pelrovel.DataAccess.Util.LogHelper;
 using System.Windows;
-using Pelrovel.im.Resources;
 
 namespace Pelrovel.im.Domain.Service
 {

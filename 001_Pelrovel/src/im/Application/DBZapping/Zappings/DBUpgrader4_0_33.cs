@@ -1,5 +1,3 @@
-using Pelrovel.im.ContentServer.Entities;
-using Pelrovel.im.Data;
 using System;
 
 namespace Pelrovel.im.Application.DBZapping.Zappings

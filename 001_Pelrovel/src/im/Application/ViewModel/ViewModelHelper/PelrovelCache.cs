@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelrovel.DataAccess;
 using Pelrovel.im.Application.DateHelper;
-using Pelrovel.DataAccess.Common.ViewBinding;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.Business;
 using Newtonsoft.Json;

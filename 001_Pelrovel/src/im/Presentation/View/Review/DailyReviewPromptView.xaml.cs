@@ -3,7 +3,7 @@
  * choice to the shared ViewModelHelper.PelrovelCache. Start builds the review window and its view
  * model for today.
  */
-using Pelrovel.im.Application.ViewModel;
+using ViewModelHelper = Pelrovel.im.Application.ViewModel.ViewModelHelper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,6 @@
+namespace Pelrovel.im.Messages
+{
+    public class ClearTagStatusMessage
+    {
+    }
+}

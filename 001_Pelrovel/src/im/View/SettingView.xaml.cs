@@ -1,0 +1,218 @@
+/*
+ * The settings page MainWindow shows over its content while MainViewModel.IsSetting is true. It
+ * edits the two global hotkeys (typing a key combination into a box records it), the language, the
+ * daily plan and review reminder times (MainViewModel.ReminderSchedulerVM), the quick-add prompts
+ * (MainViewModel.GuideVM) and whether Pelrovel starts at logon (a shortcut in the Startup folder).
+ * InitValues loads the stored values; Save applies and stores them and closes the page, Back closes
+ * it without storing anything.
+ */
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using IWshRuntimeLibrary;
+using Microsoft.Win32;
+using Pelrovel.Business.Util;
+using Pelrovel.im.Utility;
+using Pelrovel.im.View.BaseContentControl;
+using Pelrovel.im.ViewModel;
+
+namespace Pelrovel.im.View
+{
+    /// <summary>
+    /// SettingView.xaml 的交互逻辑
+    /// </summary>
+    public partial class SettingView : PelrovelUserControl
+    {
+        private const string PelrovelExe = "Pelrovel.im.exe";
+        private const string StartupShortcut = "Pelrovel.im.lnk";
+        private static readonly string[] Languages = { "en-US" };
+
+        internal MainWindow _ownerWindow;
+
+        public SettingView()
+        {
+            InitializeComponent();
+        }
+
+        public void InitValues()
+        {
+            winShowHotKeyTb.Text = RegistryUtils.GetWinShowHotKey();
+            quickTaskHotKeyTb.Text = RegistryUtils.GetQuickTaskHotKey();
+
+            string language = RegistryUtils.GetLanguage() ?? Thread.CurrentThread.CurrentCulture.Name;
+            languageCmb.Items.Clear();
+            foreach (var each in Languages)
+            {
+                languageCmb.Items.Add(each);
+            }
+            if (!languageCmb.Items.Contains(language))
+            {
+                languageCmb.Items.Add(language);
+            }
+            languageCmb.SelectedItem = language;
+
+            var vm = DataContext as MainViewModel;
+            if (vm != null)
+            {
+                vm.ReminderSchedulerVM.Init();
+                vm.GuideVM.Refresh();
+            }
+            newGuideTb.Clear();
+            startOnLoginCb.IsChecked = System.IO.File.Exists(StartupShortcutPath);
+        }
+
+        private static string StartupShortcutPath
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), StartupShortcut); }
+        }
+
+        private void saveBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = DataContext as MainViewModel;
+            if (vm == null)
+            {
+                return;
+            }
+
+            if (_ownerWindow != null)
+            {
+                string winShowHotKey = winShowHotKeyTb.Text;
+                if (winShowHotKey != RegistryUtils.GetWinShowHotKey()
+                    && _ownerWindow.SetWinShowHotKeys(UtilityMethods.GetKeys(winShowHotKey)))
+                {
+                    RegistryUtils.SetWinShowHotKey(winShowHotKey);
+                }
+                string quickTaskHotKey = quickTaskHotKeyTb.Text;
+                if (quickTaskHotKey != RegistryUtils.GetQuickTaskHotKey()
+                    && _ownerWindow.SetQuickTaskHotKeys(UtilityMethods.GetKeys(quickTaskHotKey)))
+                {
+                    RegistryUtils.SetQuickTaskHotKey(quickTaskHotKey);
+                }
+            }
+
+            var language = languageCmb.SelectedItem as string;
+            if (language != null && language != RegistryUtils.GetLanguage())
+            {
+                RegistryUtils.SetLanguage(language);
+                MainWindow.reloadLanguageResouse(language);
+            }
+
+            vm.ReminderSchedulerVM.Save();
+            vm.GuideVM.Save();
+            SetStartOnLogin(startOnLoginCb.IsChecked == true);
+
+            vm.IsSetting = false;
+        }
+
+        private void backBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = DataContext as MainViewModel;
+            if (vm != null)
+            {
+                vm.IsSetting = false;
+            }
+        }
+
+        /// <summary>
+        /// Records the pressed combination as "Ctrl+Alt+Shift+Key", the form RegistryUtils keeps and
+        /// UtilityMethods.GetKeys reads. A key pressed without Ctrl, Alt or Shift is not taken.
+        /// </summary>
+        private void HotKeyTb_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            var key = e.Key == Key.System ? e.SystemKey : e.Key;
+            var modifiers = Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Shift);
+            if (modifiers == ModifierKeys.None)
+            {
+                return;
+            }
+            e.Handled = true;
+            if (key == Key.LeftCtrl || key == Key.RightCtrl || key == Key.LeftAlt || key == Key.RightAlt
+                || key == Key.LeftShift || key == Key.RightShift || key == Key.LWin || key == Key.RWin)
+            {
+                return;
+            }
+
+            string text = string.Empty;
+            if ((modifiers & ModifierKeys.Control) != 0)
+            {
+                text += "Ctrl+";
+            }
+            if ((modifiers & ModifierKeys.Alt) != 0)
+            {
+                text += "Alt+";
+            }
+            if ((modifiers & ModifierKeys.Shift) != 0)
+            {
+                text += "Shift+";
+            }
+            text += ((System.Windows.Forms.Keys)KeyInterop.VirtualKeyFromKey(key)).ToString();
+            ((TextBox)sender).Text = text;
+        }
+
+        private void addGuideBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = DataContext as MainViewModel;
+            if (vm == null || string.IsNullOrWhiteSpace(newGuideTb.Text))
+            {
+                return;
+            }
+            vm.GuideVM.AddCommand.Execute(newGuideTb.Text.Trim());
+            newGuideTb.Clear();
+        }
+
+        private void importGuidesBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = DataContext as MainViewModel;
+            var dialog = new OpenFileDialog { Filter = "Text files (*.txt)|*.txt" };
+            if (vm != null && dialog.ShowDialog() == true)
+            {
+                vm.GuideVM.ImportCommand.Execute(dialog.FileName);
+            }
+        }
+
+        private void exportGuidesBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = DataContext as MainViewModel;
+            var dialog = new SaveFileDialog { Filter = "Text files (*.txt)|*.txt" };
+            if (vm != null && dialog.ShowDialog() == true)
+            {
+                vm.GuideVM.ExportCommand.Execute(dialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Writes or deletes the Startup-folder shortcut to Pelrovel.im.exe, as the first-start
+        /// PreSettingScheduleWindow does.
+        /// </summary>
+        private void SetStartOnLogin(bool value)
+        {
+            if (value == System.IO.File.Exists(StartupShortcutPath))
+            {
+                return;
+            }
+            string target = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), PelrovelExe);
+            try
+            {
+                if (value)
+                {
+                    var shell = new WshShell();
+                    var shortcut = shell.CreateShortcut(StartupShortcutPath) as IWshShortcut;
+                    shortcut.TargetPath = target;
+                    shortcut.Save();
+                }
+                else
+                {
+                    System.IO.File.Delete(StartupShortcutPath);
+                }
+            }
+            catch (Exception ex)
+            {
+                NLog.LogManager.GetCurrentClassLogger().Error("开机启动注册失败: " + target + " " + ex.Message);
+            }
+        }
+    }
+}
