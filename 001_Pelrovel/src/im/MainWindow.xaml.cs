@@ -626,7 +626,7 @@ namespace Pelrovel.im
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     this._checkHistoryReviewView = new Presentation.View.Review.DailyReviewHistoryReminderView();
-                    this._checkHistoryReviewView.txt.Text = string.Format(App.Message("DailyReview_HistoryReview"), DateHelper.DateTimeFormater.ToDateString(m.HistoryDate));
+                    this._checkHistoryReviewView.txt.Text = string.Format(App.Message("DailyReview_HistoryReview"), Application.DateHelper.DateTimeFormater.ToDateString(m.HistoryDate));
 
                     this._checkHistoryReviewView.ReviewDate = m.HistoryDate;
 

@@ -11,6 +11,11 @@ namespace Ralvinia.Resources.Controls
     [TemplatePart(Name = "PART_ImageButton", Type = typeof(UIElement))]
     public class ImageButton : Button
     {
+        static ImageButton()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ImageButton), new FrameworkPropertyMetadata(typeof(ImageButton)));
+        }
+
         #region 依赖定义
         /// <summary>
         /// 图片源

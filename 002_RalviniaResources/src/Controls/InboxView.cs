@@ -58,6 +58,8 @@ namespace Ralvinia.Resources.Controls
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(InboxView),
                 new FrameworkPropertyMetadata(typeof(InboxView)));
+            // 处理完收集箱后回到收集箱时显示激励提示（新建的视图读到 showEncourage）
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<ShowEncourageMessage>(typeof(InboxView), m => showEncourage = true);
         }
 
         DispatcherTimer encourageTimer = new DispatcherTimer(DispatcherPriority.DataBind);

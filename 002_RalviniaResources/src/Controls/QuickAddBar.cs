@@ -260,6 +260,11 @@ namespace Ralvinia.Resources.Controls
             {
                 CheckShieldUserList.Execute(null);
             }
+            Messenger.Default.Register<Ralvinia.Resources.Messages.ResetCurrentTheme>(this, m =>
+            {
+                _currPos = 0;
+                if (ThemeList != null && ThemeList.Count > 0) CurrentTheme = ThemeList[_currPos].Value;
+            });
             ToggleButton btnOpenDetail = GetTemplateChild("PART_OpenDetail") as ToggleButton;
             btnOpenDetail.Click += btnOpenDetails_Click;
 
@@ -654,6 +659,7 @@ namespace Ralvinia.Resources.Controls
             _popup.PlacementTarget = contentTb;
             _popup.PlacementRectangle = placementRect;
             selectionListbox.ItemsSource = itemsSource;
+            _popup.IsOpen = true;
         }
 
         #endregion

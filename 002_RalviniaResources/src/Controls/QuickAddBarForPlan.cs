@@ -7,8 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ralvinia.Resources.Resources;
-using Ralvinia.Resources.MyUI;
 
 namespace Ralvinia.Resources.Controls
 {

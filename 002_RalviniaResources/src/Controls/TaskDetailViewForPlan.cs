@@ -1,5 +1,3 @@
-using Ralvinia.Resources.Controls.Helper;
-using Ralvinia.Resources.Resources;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

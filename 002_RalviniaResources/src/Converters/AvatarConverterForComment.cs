@@ -67,7 +67,7 @@ namespace Ralvinia.Resources.Converters
             {
                 ImageSourceConverter isconv = new ImageSourceConverter();
 
-                tag = "pack://application:,,,/Ralvinia.Resources;component/Content/Taskbar/icon-taskdetail-noavatar.png";
+                tag = "pack://application:,,,/Ralvinia.Resources;component/Images/Content/icon-taskdetail-noavatar.png";
 
                 return isconv.ConvertFromString(tag);
             }

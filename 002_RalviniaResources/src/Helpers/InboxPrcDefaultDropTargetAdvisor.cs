@@ -1,7 +1,7 @@
 /*
  * Acts as a drop target that accepts every drag and ignores the enter, leave, drop and completed
- * events. Its only visible effect is the drag preview: a 660-wide Taskbar bound to whatever the
- * data object holds under the "Pelrovel" format.
+ * events. Its only visible effect is the drag preview: a 660-wide Taskbar bound to the task the
+ * data object holds under the "pelrovel_task" format.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -42,7 +42,7 @@ namespace Ralvinia.Resources.Helpers
 
 		public UIElement GetVisualFeedback(IDataObject obj)
 		{
-			return new Taskbar() { DataContext = obj.GetData("Pelrovel"), Width = 660 };
+			return new Taskbar() { DataContext = obj.GetData("pelrovel_task"), Width = 660 };
 		}
 
 		public UIElement GetTopContainer()

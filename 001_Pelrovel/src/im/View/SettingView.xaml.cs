@@ -7,6 +7,7 @@
  * it without storing anything.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -32,6 +33,8 @@ namespace Pelrovel.im.View
         private static readonly string[] Languages = { "en-US" };
 
         internal MainWindow _ownerWindow;
+        private TimeSpan? _planTime;
+        private TimeSpan? _reviewTime;
 
         public SettingView()
         {
@@ -60,9 +63,49 @@ namespace Pelrovel.im.View
             {
                 vm.ReminderSchedulerVM.Init();
                 vm.GuideVM.Refresh();
+                _planTime = FillTimes(planTimeCmb, vm.ReminderSchedulerVM.DailyPlanSchedul);
+                _reviewTime = FillTimes(reviewTimeCmb, vm.ReminderSchedulerVM.DailyReviewSchedul);
             }
             newGuideTb.Clear();
             startOnLoginCb.IsChecked = System.IO.File.Exists(StartupShortcutPath);
+        }
+
+        /// <summary>
+        /// Offers the times of the day in half hours, plus the first stored time if it is not one
+        /// of them, and selects that first time. Returns it, or null when nothing is stored.
+        /// </summary>
+        private static TimeSpan? FillTimes(ComboBox comboBox, IList<TimeSpan> schedule)
+        {
+            comboBox.Items.Clear();
+            for (var time = TimeSpan.Zero; time < TimeSpan.FromDays(1); time += TimeSpan.FromMinutes(30))
+            {
+                comboBox.Items.Add(time);
+            }
+            if (schedule == null || schedule.Count == 0)
+            {
+                return null;
+            }
+            if (!comboBox.Items.Contains(schedule[0]))
+            {
+                comboBox.Items.Add(schedule[0]);
+            }
+            comboBox.SelectedItem = schedule[0];
+            return schedule[0];
+        }
+
+        /// <summary>
+        /// A time picked other than the one shown at first becomes the time of every day.
+        /// </summary>
+        private static void ApplyTime(ComboBox comboBox, TimeSpan? shown, IList<TimeSpan> schedule)
+        {
+            if (schedule == null || !(comboBox.SelectedItem is TimeSpan) || (TimeSpan)comboBox.SelectedItem == shown)
+            {
+                return;
+            }
+            for (int i = 0; i < schedule.Count; i++)
+            {
+                schedule[i] = (TimeSpan)comboBox.SelectedItem;
+            }
         }
 
         private static string StartupShortcutPath
@@ -101,6 +144,8 @@ namespace Pelrovel.im.View
                 MainWindow.reloadLanguageResouse(language);
             }
 
+            ApplyTime(planTimeCmb, _planTime, vm.ReminderSchedulerVM.DailyPlanSchedul);
+            ApplyTime(reviewTimeCmb, _reviewTime, vm.ReminderSchedulerVM.DailyReviewSchedul);
             vm.ReminderSchedulerVM.Save();
             vm.GuideVM.Save();
             SetStartOnLogin(startOnLoginCb.IsChecked == true);

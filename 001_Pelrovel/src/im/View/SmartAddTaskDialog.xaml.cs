@@ -12,7 +12,7 @@ using Pelrovel.im.Utility;
 using System.Collections.ObjectModel;
 using Pelrovel.DataAccess;
 using Pelrovel.Business;
-using Pelrovel.im.Resources;
+using Ralvinia.Resources.Controls;
 using System.Windows.Threading;
 using Pelrovel.im.View.BaseContentControl;
 

@@ -64,7 +64,7 @@ namespace Pelrovel.im.ViewModel
 		public override void Group(string groupName)
 		{
 			AllTaskList.Clear();
-			_groupCacheDic = GroupByActivite(_allTasks);
+			_groupCacheDic = GroupByActivite(_tasks);
 
 			foreach (var kv in _groupCacheDic)
 			{
@@ -107,7 +107,7 @@ namespace Pelrovel.im.ViewModel
 		{
 			// Matching is case-insensitive on the title or, when present, the note. For example,
 			// the key "Web" matches a project titled "New website".
-			List<Task> filteredProjects = _allTasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+			List<Task> filteredProjects = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
 			Dictionary<string, List<Task>> groups = GroupByActivite(filteredProjects);
 			return groups;
 		}
@@ -169,8 +169,8 @@ namespace Pelrovel.im.ViewModel
 
 		private void LoadProjectGroups()
 		{
-			_allTasks = Service.GetAllLiveProjects();
-			_allTasks.ForEach(proj =>
+			_tasks = Service.GetAllLiveProjects();
+			_tasks.ForEach(proj =>
 			{
 				// A project whose ContextId matches no cached context keeps its current
 				// ContextName.

@@ -40,13 +40,13 @@ namespace Pelrovel.im.ViewModel
         private void LoadData()
         {
             //search tasks and goals
-            _completedTasks = Service.GetCompletedTasks();
-            _completedTasks.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
-            _completedTasks.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.TaskTagAssList,
-                                                          MainViewModel.PelrovelCache.ProjectShareList);
+            _tasks = Service.GetCompletedTasks();
+            _tasks.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
+            _tasks.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.cs,
+                                                          MainViewModel.PelrovelCache.ps);
 
             //include completed projects
-            _completedTasks.AddRange(Service.GetAllCompletedProjects());
+            _tasks.AddRange(Service.GetAllCompletedProjects());
 
             //load goals
             _completedGoals = Service.GetCompletedGoals();
@@ -57,7 +57,7 @@ namespace Pelrovel.im.ViewModel
         public override Dictionary<string, List<Task>> Search(string key)
         {
             var task_result =
-                    _completedTasks.Where(P =>
+                    _tasks.Where(P =>
                         (P.Title.ToLower().Contains(key.ToLower())) ||
                         (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))
                     ).ToList();
@@ -95,21 +95,21 @@ namespace Pelrovel.im.ViewModel
             //determine convert method
             if (groupName == "completetime"){
                 _currentGroupByFunc = GroupByComplete;
-                _groupCacheDic = GroupByComplete(_completedTasks);
+                _groupCacheDic = GroupByComplete(_tasks);
                 _groupGoalDic = GroupByComplete(_completedGoals);
             }else if (groupName == "context"){
                 _currentGroupByFunc = GroupByContext;
-                _groupCacheDic = GroupByContext(_completedTasks);
+                _groupCacheDic = GroupByContext(_tasks);
                 _groupGoalDic = GroupByContext(_completedGoals);
             }
             else if (groupName == "project"){
                 _currentGroupByFunc = GroupByProject;
-                _groupCacheDic = GroupByProject(_completedTasks);
+                _groupCacheDic = GroupByProject(_tasks);
                 _groupGoalDic = GroupByProject(_completedGoals);
             }
             else{
                 _currentGroupByFunc = GroupByComplete;
-                _groupCacheDic = GroupByComplete(_completedTasks);
+                _groupCacheDic = GroupByComplete(_tasks);
                 _groupGoalDic = GroupByComplete(_completedGoals);
             }
             Console.WriteLine("groupCacheDic Load:{0}", (DateTime.Now - sw).TotalMilliseconds);
@@ -427,7 +427,7 @@ namespace Pelrovel.im.ViewModel
 
             foreach (var each in orderedList)
             {
-                each.CurrBox = Common.BoxTypes.Completed;
+                each.CurrBox = DataAccess.Common.BoxTypes.Completed;
                 each.CurrGroupBy = "completetime";
 
                 if (DateUtils.ConvertToDateTime(baseDate).Date !=
@@ -458,7 +458,7 @@ namespace Pelrovel.im.ViewModel
             AllTaskList.Clear();
             new Action(() =>
             {
-                _completedTasks.ForEach(p =>
+                _tasks.ForEach(p =>
                 {
                     if (p.DataType == "project")
                         Service.ArchiveProject(p.UUID);
@@ -497,7 +497,7 @@ namespace Pelrovel.im.ViewModel
 
             tasks.ForEach(each =>
             {
-                each.CurrBox = Common.BoxTypes.Completed;
+                each.CurrBox = DataAccess.Common.BoxTypes.Completed;
                 each.CurrGroupBy = "context";
             });
 
@@ -529,7 +529,7 @@ namespace Pelrovel.im.ViewModel
 
             tasks.ForEach(each =>
             {
-                each.CurrBox = Common.BoxTypes.Completed;
+                each.CurrBox = DataAccess.Common.BoxTypes.Completed;
                 each.CurrGroupBy = "project";
             });
 
@@ -569,7 +569,7 @@ namespace Pelrovel.im.ViewModel
 
             foreach (var each in orderedList)
             {
-                each.CurrBox = Common.BoxTypes.Completed;
+                each.CurrBox = DataAccess.Common.BoxTypes.Completed;
                 each.CurrGroupBy = "completetime";
 
                 if (DateUtils.ConvertToDateTime(baseDate).Date !=

@@ -51,12 +51,12 @@ namespace Pelrovel.im.ViewModel
 			LoadContextsAndProjectsAndSubtasks();
 			// string.Equals here is ordinal and case-sensitive, and tasks with no ContextId are
 			// excluded.
-			_allTasks = Service.GetAllLiveTasks().Where(t=>!string.IsNullOrEmpty(t.ContextId) && t.ContextId.Equals(contextKey)).ToList();
+			_tasks = Service.GetAllLiveTasks().Where(t=>!string.IsNullOrEmpty(t.ContextId) && t.ContextId.Equals(contextKey)).ToList();
             				
 			// Runs after filtering, so only this context's tasks get subtasks and extra
 			// attributes.
-			_allTasks.LoadSubtasksForTaskList();
-			_allTasks.LoadExtraAttributeForTaskList(_projects, _contexts);
+			_tasks.LoadSubtasksForTaskList();
+			_tasks.LoadExtraAttributeForTaskList(contexts, projects);
 			Sort();
         }
 
@@ -183,7 +183,7 @@ namespace Pelrovel.im.ViewModel
 		public override Dictionary<string, List<Task>> Search(string key)
 		{
 			//先获得列表中所有task
-			var tasks = string.IsNullOrEmpty(key) ? _allTasks : _allTasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+			var tasks = string.IsNullOrEmpty(key) ? _tasks : _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
 			return _currentGroupByFunc(tasks);
 			
 		}
@@ -192,7 +192,7 @@ namespace Pelrovel.im.ViewModel
 		{
 			this.TasksGroups.Clear();
 			_currentGroupByFunc = GetGroupByBox;
-			var groups = GetGroupByBox(_allTasks);
+			var groups = GetGroupByBox(_tasks);
 			foreach (KeyValuePair<string, List<Task>> kv in groups)
 			{
 				// Each group gets its own ObservableCollection copy of its bucket.

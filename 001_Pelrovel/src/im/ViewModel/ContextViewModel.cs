@@ -50,9 +50,9 @@ namespace Pelrovel.im.ViewModel
         /// <param name="groupName">根据哪个字段进行分组</param>
         public override void Group(string groupName)
         {
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.ContextId == CurrContext.UUID && t.CompletedAt == 0 && t.ArchivedAt == 0 && t.DeletedAt == 0 && t.TrashedAt == 0 && t.DataType == "task").ToList();
-            nk.ForEach(t => t.CurrGroupBy = "context");
-            _groupCacheDic = GroupByBox(nk);
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.ContextId == CurrContext.UUID && t.CompletedAt == 0 && t.ArchivedAt == 0 && t.DeletedAt == 0 && t.TrashedAt == 0 && t.DataType == "task").ToList();
+            _tasks.ForEach(t => t.CurrGroupBy = "context");
+            _groupCacheDic = GroupByBox(_tasks);
             AllTaskList.Clear();
             if (_groupCacheDic != null && _groupCacheDic.Count > 0)
             {
@@ -225,7 +225,7 @@ namespace Pelrovel.im.ViewModel
         public override Dictionary<string, List<Task>> Search(string key)
         {
             //得到所有符合搜索条件的任务
-            var searchedTask = nk.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+            var searchedTask = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             //得到与正常界面分组结果相同的分组数据
             var tasksGroupDic = GroupByBox(searchedTask);
             return tasksGroupDic;

@@ -61,7 +61,7 @@ namespace Pelrovel.im.ViewModel
         // Search the cached filtered tasks and group them with the current group setting
         public override Dictionary<string, List<Task>> Search(string key)
         {
-            List<Task> filteredTasksBySearchKey = nk.Where(P =>
+            List<Task> filteredTasksBySearchKey = _tasks.Where(P =>
             {
                 return P.Title.ToLower().Contains(key.ToLower()) ||
                     (P.Note != null && P.Note.ToLower().Contains(key.ToLower()));
@@ -76,14 +76,14 @@ namespace Pelrovel.im.ViewModel
             MainViewModel.FilterQuery query = new MainViewModel.FilterQuery(CurrFilter);
             List<Task> tasks = Service.GetAllTasks();
             tasks.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.cs, MainViewModel.PelrovelCache.ps);
-            nk = tasks.Where(t => 
+            _tasks = tasks.Where(t => 
                 {
                     return MainViewModel.IsFitThisFilter(t, query) && t.DataType == "task" && t.TrashedAt == 0;
                 }
             ).ToList();
 
-            nk.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
-            nk.LoadGoalForTaskList(MainViewModel.PelrovelCache.AllGoals);
+            _tasks.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
+            _tasks.LoadGoalForTaskList(MainViewModel.PelrovelCache.AllGoals);
 
             #region Order By
             if (!String.IsNullOrWhiteSpace(CurrFilter.OrderBy))
@@ -100,33 +100,33 @@ namespace Pelrovel.im.ViewModel
                 {
                     if (isAsc)
                     {
-                        nk = nk.OrderBy(t => t.StartAt).ToList();
+                        _tasks = _tasks.OrderBy(t => t.StartAt).ToList();
                     }
                     else
                     {
-                        nk = nk.OrderByDescending<Task,long>(t => t.StartAt).ToList();
+                        _tasks = _tasks.OrderByDescending<Task,long>(t => t.StartAt).ToList();
                     }
                 }
                 else if (orderByColumn == "end_at")
                 {
                     if (isAsc)
                     {
-                        nk = nk.OrderBy(t => t.EndAt).ToList();
+                        _tasks = _tasks.OrderBy(t => t.EndAt).ToList();
                     }
                     else
                     {
-                        nk = nk.OrderByDescending<Task, long>(t => t.EndAt).ToList();
+                        _tasks = _tasks.OrderByDescending<Task, long>(t => t.EndAt).ToList();
                     }
                 }
                 else if (orderByColumn == "priority")
                 {
                     if (isAsc)
                     {
-                        nk = nk.OrderBy(t => t.Priority).ToList();
+                        _tasks = _tasks.OrderBy(t => t.Priority).ToList();
                     }
                     else
                     {
-                        nk = nk.OrderByDescending<Task,int>(t => t.Priority).ToList();
+                        _tasks = _tasks.OrderByDescending<Task,int>(t => t.Priority).ToList();
                     }
                 }
             }
@@ -138,37 +138,37 @@ namespace Pelrovel.im.ViewModel
             if (groupName == "ungrouped")
             {
                 _currentGroupByFunc = Ungroup;
-                _groupCacheDic = Ungroup(nk);
+                _groupCacheDic = Ungroup(_tasks);
             }
             else if (groupName == "starttime")
             {
                 _currentGroupByFunc = GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(nk);
+                _groupCacheDic = GroupByStartTime(_tasks);
             }
             else if (groupName == "endtime")
             {
                 _currentGroupByFunc = GroupByEndTime;
-                _groupCacheDic = GroupByEndTime(nk);
+                _groupCacheDic = GroupByEndTime(_tasks);
             }
             else if (groupName == "context")
             {
                 _currentGroupByFunc = GroupByContext;
-                _groupCacheDic = GroupByContext(nk);
+                _groupCacheDic = GroupByContext(_tasks);
             }
             else if (groupName == "project")
             {
                 _currentGroupByFunc = GroupByProject;
-                _groupCacheDic = GroupByProject(nk);
+                _groupCacheDic = GroupByProject(_tasks);
             }
             else if (groupName == "priority")
             {
                 _currentGroupByFunc = GroupByPriority;
-                _groupCacheDic = GroupByPriority(nk);
+                _groupCacheDic = GroupByPriority(_tasks);
             }
             else
             {
                 _currentGroupByFunc = GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(nk);
+                _groupCacheDic = GroupByStartTime(_tasks);
             }
             #endregion
 

@@ -87,17 +87,17 @@ namespace Pelrovel.im.ViewModel
             var completed_count_p = 0;
             if (_currentGoal.Trashed == 0)
             {
-                _allTasks = Service.GetTaskByGoal(_currentGoal.UUID).Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0 && t.HiddenAt == 0).ToList();
+                _tasks = Service.GetTaskByGoal(_currentGoal.UUID).Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0 && t.HiddenAt == 0).ToList();
             }
             else
             {
-                _allTasks = Service.GetTaskByGoal(_currentGoal.UUID).Where(t => t.ArchivedAt == 0 && t.HiddenAt == 0).ToList();
+                _tasks = Service.GetTaskByGoal(_currentGoal.UUID).Where(t => t.ArchivedAt == 0 && t.HiddenAt == 0).ToList();
             }
 
-            if (_allTasks != null)
+            if (_tasks != null)
             {
-                all_tasks_count_p = _allTasks.Count();
-                completed_count_p = _allTasks.Count(p => !(p.CompletedAt == 0));
+                all_tasks_count_p = _tasks.Count();
+                completed_count_p = _tasks.Count(p => !(p.CompletedAt == 0));
             }
 
             if (all_tasks_count_p == 0)
@@ -113,15 +113,15 @@ namespace Pelrovel.im.ViewModel
             if (CurrentGoal.Completed!=0)
             {
                 _groupCacheDic = new Dictionary<string, List<Task>>();
-                _groupCacheDic[string.Empty] = _allTasks;
-                foreach (var item in _allTasks)
+                _groupCacheDic[string.Empty] = _tasks;
+                foreach (var item in _tasks)
                 {
                     AllTaskList.Add(item);
                 }
                 return;
             }
 
-            _groupCacheDic = GroupByBox(_allTasks);
+            _groupCacheDic = GroupByBox(_tasks);
             foreach (var kv in _groupCacheDic)
             {
                 //Handle Collapse
@@ -592,10 +592,10 @@ namespace Pelrovel.im.ViewModel
         {
             base.CompleteTask(task);
             // update goal progress
-            _allTasks = Service.GetTaskByGoal(this.CurrentGoal.UUID).Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0).ToList();
+            _tasks = Service.GetTaskByGoal(this.CurrentGoal.UUID).Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0).ToList();
 
-            var all_tasks_count_p = _allTasks.Count();
-            var completed_count_p = _allTasks.Count(p => !(p.CompletedAt == 0));
+            var all_tasks_count_p = _tasks.Count();
+            var completed_count_p = _tasks.Count(p => !(p.CompletedAt == 0));
 
             if (all_tasks_count_p == 0)
             { 
@@ -611,9 +611,9 @@ namespace Pelrovel.im.ViewModel
         public override Dictionary<string, List<Task>> Search(string key)
         {
             var result = new Dictionary<string, List<Task>>();
-            if (this._allTasks!=null && this._allTasks.Count > 0)
+            if (this._tasks!=null && this._tasks.Count > 0)
             {
-                var filterTask = this._allTasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+                var filterTask = this._tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
                 if (filterTask == null || filterTask.Count == 0)
                 {
                     return result;

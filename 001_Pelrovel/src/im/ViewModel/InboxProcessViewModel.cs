@@ -83,6 +83,16 @@ namespace Pelrovel.im.ViewModel
             }
         }
 
+        /// <summary>
+        /// The inbox tasks being processed, kept in the base's task list (this class hides _tasks
+        /// with its own collection).
+        /// </summary>
+        private List<Task> LivedTaskList
+        {
+            get { return base._tasks; }
+            set { base._tasks = value; }
+        }
+
         public int CountOfTasks
         {
             get { return LivedTaskList == null ? 0 : LivedTaskList.Count(); }        

@@ -304,9 +304,9 @@ namespace Pelrovel.im.ViewModel
         /// </summary>
         public void RegetTask()
         {
-            _innerTasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(p => p.DataType != "project" && p.Attribute == "inbox").ToList();
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(p => p.DataType != "project" && p.Attribute == "inbox").ToList();
 
-            _innerTasks = _innerTasks.OrderByDescending(p => p.UpdatedAt).ToList();
+            _tasks = _tasks.OrderByDescending(p => p.UpdatedAt).ToList();
 
             Sort();
         }
@@ -340,7 +340,7 @@ namespace Pelrovel.im.ViewModel
         {
             // Case-insensitive substring match on Title, or on Note where Note is not null, over
             // _innerTasks as last filled by RegetTask.
-            List<Pelrovel.DataAccess.Task> t = _innerTasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+            List<Pelrovel.DataAccess.Task> t = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             Dictionary<string, List<Pelrovel.DataAccess.Task>> dictionaryResult = new Dictionary<string, List<Pelrovel.DataAccess.Task>>();
             // Returns an empty dictionary when nothing matches; otherwise all hits go under one
             // localized "GroupTitleUngrouped" key.
@@ -359,7 +359,7 @@ namespace Pelrovel.im.ViewModel
         {
             this.AllTaskList.Clear();
 
-            _innerTasks.ForEach(t => this.AllTaskList.Add(t));
+            _tasks.ForEach(t => this.AllTaskList.Add(t));
         }
 
         public override void RefreshView()

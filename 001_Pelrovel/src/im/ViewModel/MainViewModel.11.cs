@@ -667,6 +667,14 @@ namespace Pelrovel.im.ViewModel
             }
             });
 
+            // Contact avatars are read from their files when the task rows are built, so the rows
+            // are built again once the downloaded files are in place.
+            Messenger.Default.Register<RefreshContactAvatarMessage>(this, (m) =>
+            {
+                if (OpenedView != null)
+                    OpenedView.RefreshWithRemb();
+            });
+
             Messenger.Default.Register<TaskChangedMessage>(this, (m) =>
             {
                 new Action(() =>

@@ -267,6 +267,34 @@ namespace Pelrovel.im.ViewModel
             }
         }
 
+        private bool _isHomeBoxOpen;
+        public bool IsHomeBoxOpen
+        {
+            get { return _isHomeBoxOpen; }
+            set
+            {
+                if (_isHomeBoxOpen != value)
+                {
+                    _isHomeBoxOpen = value;
+                    this.RaisePropertyChanged(() => this.IsHomeBoxOpen);
+                }
+            }
+        }
+
+        private bool _isProjectHold;
+        public bool IsProjectHold
+        {
+            get { return _isProjectHold; }
+            set
+            {
+                if (_isProjectHold != value)
+                {
+                    _isProjectHold = value;
+                    this.RaisePropertyChanged(() => this.IsProjectHold);
+                }
+            }
+        }
+
         public bool CurrBoxNoTask
         {
             get { return _currBoxNoTask; }

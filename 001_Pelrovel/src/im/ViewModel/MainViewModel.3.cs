@@ -290,7 +290,7 @@ namespace Pelrovel.im.ViewModel
                             }
                             task.StartAt = DateUtils.TotalMilliseconds(startAt);
 
-                            Pelrovel.Business.Service.UpdateTask(task);
+                            Pelrovel.Business.Service.UpdateTask(task, false);
                             InitTasksCollection();
                             ResetCount();
                         }
@@ -327,7 +327,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         task.StartAt = 0;
 
-                        Service.UpdateTask(task);
+                        Service.UpdateTask(task, false);
                         InitTasksCollection();
                         ResetCount();
 
@@ -349,7 +349,7 @@ namespace Pelrovel.im.ViewModel
                         task.Now = true;
                         task.Attribute = Attributes.plan.ToString();
                         task.StartAt = DateUtils.StartOfTodayMills();
-                        Service.UpdateTask(task);
+                        Service.UpdateTask(task, false);
                         _pelrovelNowNUUIDS.Add(task.GetNUUID());
                         Service.UpdatePelrovelNow(_pelrovelNowNUUIDS);
                         InitTasksCollection();
@@ -597,7 +597,7 @@ namespace Pelrovel.im.ViewModel
                         {
                             task.Attribute = "next";
                         }
-                        var comments = Service.GetCommentsByTask(task.UUID);
+                        var comments = Service.GetCommentsByTask(task.UUID, null);
                         if (comments.Count > 0)
                         {
                             foreach (var comment in comments)
@@ -640,11 +640,11 @@ namespace Pelrovel.im.ViewModel
                         if (dbTask != null)
                         {
                             dbTask.HiddenAt = DateUtils.Now();
-                            Service.UpdateTask(dbTask);
+                            Service.UpdateTask(dbTask, false);
                         }
                         _taskList.RemoveAll(t => t.UUID == task.UUID);
 
-                        Service.SaveNewProject(newProject);
+                        Service.SaveNewProject(newProject, false);
                         List<SubTask> subtasks;
                         if (string.IsNullOrWhiteSpace(task.RepeatNo))
                         {

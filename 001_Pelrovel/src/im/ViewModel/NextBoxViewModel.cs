@@ -50,21 +50,21 @@ namespace Pelrovel.im.ViewModel
 
         private void LoadData()
         {
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t != null && t.Attribute == "next" && t.Actived
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t != null && t.Attribute == "next" && t.Actived
                 && t.CompletedAt == 0 && t.TrashedAt == 0 && t.DataType == "task").ToList();
-            for (int i = nk.Count() - 1; i >= 0; i--)
+            for (int i = _tasks.Count() - 1; i >= 0; i--)
             {
-                if (!string.IsNullOrWhiteSpace(nk[i].ProjectId))
+                if (!string.IsNullOrWhiteSpace(_tasks[i].ProjectId))
                 {
-                    var project = MainViewModel.PelrovelCache.AllProjects.FirstOrDefault(p => p.UUID == nk[i].ProjectId);
+                    var project = MainViewModel.PelrovelCache.AllProjects.FirstOrDefault(p => p.UUID == _tasks[i].ProjectId);
                     if (project != null && project.Status == Default.INACTIVE)
                     {
-                        nk.RemoveAt(i);
+                        _tasks.RemoveAt(i);
                     }
                 }
             }
-            ni = MainViewModel.PelrovelCache.cs;
-            nj = MainViewModel.PelrovelCache.ps;
+            contexts = MainViewModel.PelrovelCache.cs;
+            projects = MainViewModel.PelrovelCache.ps;
             Sort();
         }
 
@@ -126,7 +126,7 @@ namespace Pelrovel.im.ViewModel
 
         public override Dictionary<string, List<Task>> Search(string key)
         {
-            var tasks = nk.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+            var tasks = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             _oriDic = _currentGroupByFunc.Invoke(tasks);
             return _oriDic;
         }
@@ -171,11 +171,11 @@ namespace Pelrovel.im.ViewModel
             {
                 var oKey = _groupCacheDic.FirstOrDefault(kv => kv.Value.Any(t => t.UUID == task.UUID)).Key;
 
-                nk = Service.GetAllLiveTasks().Where(t => t.Attribute == "next" && t.Actived &&
+                _tasks = Service.GetAllLiveTasks().Where(t => t.Attribute == "next" && t.Actived &&
                     t.HiddenAt == 0).ToList();
-                nk.LoadSubtasksForTaskList();
-                nk.LoadExtraAttributeForTaskList(ni, nj);
-                _groupCacheDic = _currentGroupByFunc.Invoke(nk);
+                _tasks.LoadSubtasksForTaskList();
+                _tasks.LoadExtraAttributeForTaskList(contexts, projects);
+                _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
 
                 if (_groupCacheDic.Keys.Contains(oKey))
                 {
@@ -223,7 +223,7 @@ namespace Pelrovel.im.ViewModel
             {
                 _groupCacheDic[groupName].Remove(task);
             }
-            nk.Remove(task);
+            _tasks.Remove(task);
         }
 
         public override IEnumerable<PopupCommand> GetGroups()
@@ -246,23 +246,23 @@ namespace Pelrovel.im.ViewModel
             {
                 case "project":
                     _currentGroupByFunc = GroupByProject;
-                    _groupCacheDic = GroupByProject(nk);
+                    _groupCacheDic = GroupByProject(_tasks);
                     break;
                 case "context":
                     _currentGroupByFunc = GroupByContext;
-                    _groupCacheDic = GroupByContext(nk);
+                    _groupCacheDic = GroupByContext(_tasks);
                     break;
                 case "priority":
                     _currentGroupByFunc = GroupByPriority;
-                    _groupCacheDic = GroupByPriority(nk);
+                    _groupCacheDic = GroupByPriority(_tasks);
                     break;
                 case "endtime":
                     _currentGroupByFunc = GroupByEndTime;
-                    _groupCacheDic = GroupByEndTime(nk);
+                    _groupCacheDic = GroupByEndTime(_tasks);
                     break;
                 default:
                     _currentGroupByFunc = GroupByProject;
-                    _groupCacheDic = GroupByProject(nk);
+                    _groupCacheDic = GroupByProject(_tasks);
                     break;
             }
             Console.WriteLine("groupCacheDic Load:{0}", (DateTime.Now - t1).TotalMilliseconds);
@@ -493,17 +493,17 @@ namespace Pelrovel.im.ViewModel
 
         protected Dictionary<string, List<Task>> GroupByOne()
         {
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
             && t.Actived).ToList();
-            _groupCacheDic = _currentGroupByFunc.Invoke(nk);
+            _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
             return _groupCacheDic;
         }
 
         protected Dictionary<string, List<Task>> GroupByAll()
         {
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
             && t.Actived).ToList();
-            _groupCacheDic = _currentGroupByFunc.Invoke(nk);
+            _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
             return _groupCacheDic;
         }
     }

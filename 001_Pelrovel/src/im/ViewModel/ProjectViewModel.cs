@@ -422,52 +422,52 @@ namespace Pelrovel.im.ViewModel
         /// <param name="groupName"></param>
         public override void Group(string groupName)
         {
-            tasks = Service.GetTasksByProject(CurrentProject.UUID)
+            _tasks = Service.GetTasksByProject(CurrentProject.UUID)
                .Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0 && t.HiddenAt == 0).ToList();
 
             if (CurrentProject.TrashedAt != 0)
             {
-                tasks = Service.GetTasksByProject(CurrentProject.UUID)
+                _tasks = Service.GetTasksByProject(CurrentProject.UUID)
                     .Where(t => t.ArchivedAt == 0 && t.HiddenAt == 0 && t.CompletedAt == 0)
                     .ToList();
             }
 
-            tasks.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
-            tasks.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.AllCheckLists,
-                                                MainViewModel.PelrovelCache.AllPomos);
-            tasks.LoadGoalForTaskList(MainViewModel.PelrovelCache.AllGoals);
-            tasks.ForEach(delegate(Task each) { each.CurrGroupBy = "project"; });
+            _tasks.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
+            _tasks.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.cs,
+                                                MainViewModel.PelrovelCache.ps);
+            _tasks.LoadGoalForTaskList(MainViewModel.PelrovelCache.AllGoals);
+            _tasks.ForEach(delegate(Task each) { each.CurrGroupBy = "project"; });
 
-            var all = (double)tasks.Count();
-            var resolved = (double)tasks.Count(p => p.CompletedAt != 0);
+            var all = (double)_tasks.Count();
+            var resolved = (double)_tasks.Count(p => p.CompletedAt != 0);
             ProjectProgressValue = all == 0 ? 100 : (resolved / all) * 100;
 
             AllTaskList.Clear();
             if (CurrentProject.CompletedAt != 0)
             {
-                if (tasks.Count == 0)
+                if (_tasks.Count == 0)
                 {
                     _groupCacheDic = new Dictionary<string, List<Task>>
                         {
-                            { "Ungrouped", tasks }
+                            { "Ungrouped", _tasks }
                         };
                 }
                 else
                 {
                     _groupCacheDic = new Dictionary<string, List<Task>>
                         {
-                            { App.Message("Completed"), tasks }
+                            { App.Message("Completed"), _tasks }
                         };
                 }
 
-                foreach (var item in tasks)
+                foreach (var item in _tasks)
                 {
                     AllTaskList.Add(item);
                 }
             }
             else
             {
-                _groupCacheDic = GroupByBox(tasks);
+                _groupCacheDic = GroupByBox(_tasks);
 
                 foreach (var kv in _groupCacheDic)
                 {
@@ -639,7 +639,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else // Complete project
                         {
-                            if (tasks.Count(t => t.CompletedAt == 0) > 0)
+                            if (_tasks.Count(t => t.CompletedAt == 0) > 0)
                             {
                                 RaisePropertyChanged(() => CurrentProject.CompletedAt);
                                 var warningView = new ProjectCompleteWarningView(CurrentProject);
@@ -684,7 +684,7 @@ namespace Pelrovel.im.ViewModel
         {
             LoadData(_currentProject);
 
-            var undoneTaskCount = tasks != null ? tasks.Where(t => t.CompletedAt == 0).Count().ToString() : "0";
+            var undoneTaskCount = _tasks != null ? _tasks.Where(t => t.CompletedAt == 0).Count().ToString() : "0";
             Messenger.Default.Send(new TopBarMessage
                 {
                     count = System.Convert.ToInt32(undoneTaskCount),
@@ -700,12 +700,12 @@ namespace Pelrovel.im.ViewModel
         {
             base.CompleteTask(task);
 
-            tasks = Service.GetTasksByProject(CurrentProject.UUID)
+            _tasks = Service.GetTasksByProject(CurrentProject.UUID)
                 .Where(t => t.TrashedAt == 0 && t.ArchivedAt == 0)
                 .ToList();
 
-            var all = (double)tasks.Count();
-            var resolved = (double)tasks.Count(p => p.CompletedAt != 0);
+            var all = (double)_tasks.Count();
+            var resolved = (double)_tasks.Count(p => p.CompletedAt != 0);
             ProjectProgressValue = all == 0 ? 100 : (resolved / all) * 100;
 
             RefreshView();
@@ -715,10 +715,10 @@ namespace Pelrovel.im.ViewModel
         {
             var dic = new Dictionary<string, List<Task>>();
 
-            if (tasks == null || tasks.Count == 0)
+            if (_tasks == null || _tasks.Count == 0)
                 return dic;
            
-            var searchTask = tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+            var searchTask = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
 
             if (searchTask == null || searchTask.Count == 0)
                 return dic;

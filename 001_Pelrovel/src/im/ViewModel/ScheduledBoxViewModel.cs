@@ -57,8 +57,8 @@ namespace Pelrovel.im.ViewModel
         {
             TasksGroups.Clear();
             
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "plan" && t.Actived && (t.IsInScheduledBox || t.RepeatMode != null)).ToList();
-            nk.AddRange(MainViewModel.PelrovelCache.AllProjects.Where(p => p.StartAt >= DateUtils.StartOfDayAfterTomorrowMills()).ToList());
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "plan" && t.Actived && (t.IsInScheduledBox || t.RepeatMode != null)).ToList();
+            _tasks.AddRange(MainViewModel.PelrovelCache.AllProjects.Where(p => p.StartAt >= DateUtils.StartOfDayAfterTomorrowMills()).ToList());
             Sort();
         }
 
@@ -68,7 +68,7 @@ namespace Pelrovel.im.ViewModel
         {
             AllTaskList.Clear();
             _currentGroupByFunc = GroupByStartTime;
-            _groupCacheDic = GroupByStartTime(nk);
+            _groupCacheDic = GroupByStartTime(_tasks);
             foreach (var kv in _groupCacheDic)
             {
                 if (_isCollapsed && _collapsedHeaders.Any(h => h == kv.Key))
@@ -104,7 +104,7 @@ namespace Pelrovel.im.ViewModel
 
         public override Dictionary<string, List<Task>> Search(string key)
         {
-            var searchTask = nk.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
+            var searchTask = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             _oriDic = _currentGroupByFunc(searchTask);
             return _oriDic;
         }

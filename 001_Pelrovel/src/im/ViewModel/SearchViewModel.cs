@@ -236,7 +236,7 @@ namespace Pelrovel.im.ViewModel
                 AllTaskList.Clear();
                 _searchRootCache = Pelrovel.Business.Service.GetAllTasks();
                 _searchRootCache.LoadSubtasksForTaskList(MainViewModel.PelrovelCache.AllSubtasks);
-                _searchRootCache.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.MutiTagDict,MainViewModel.PelrovelCache.MutiPrjDict);
+                _searchRootCache.LoadExtraAttributeForTaskList(MainViewModel.PelrovelCache.cs,MainViewModel.PelrovelCache.ps);
                 _searchRootCache.LoadGoalForTaskList(MainViewModel.PelrovelCache.AllGoals);
 
                 //筛选标题中含有关键字的任务

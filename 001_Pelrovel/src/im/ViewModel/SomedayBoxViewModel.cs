@@ -47,7 +47,7 @@ namespace Pelrovel.im.ViewModel
         private void LoadData()
         {
             TasksGroups.Clear();
-            AllData = MainViewModel.PelrovelCache.AllLivedTasks
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks
                        .Where(t => t.Attribute == "noplan" && t.Actived)
                        .ToList();
 
@@ -57,7 +57,7 @@ namespace Pelrovel.im.ViewModel
 
         public override Dictionary<string, List<Task>> Search(string key)
         {
-            var list = AllData.Where(P =>
+            var list = _tasks.Where(P =>
                 P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             _oriDic = _currentGroupByFunc(list);
 
@@ -106,31 +106,31 @@ namespace Pelrovel.im.ViewModel
             if (groupName == "endtime")
             {
                 _currentGroupByFunc = GroupByEndTime;
-                _groupCacheDic = GroupByEndTime(AllData);
+                _groupCacheDic = GroupByEndTime(_tasks);
 
             }
             else if (groupName == "context")
             {
                 _currentGroupByFunc = GroupByContext;
-                _groupCacheDic = GroupByContext(AllData);
+                _groupCacheDic = GroupByContext(_tasks);
 
             }
             else if (groupName == "project")
             {
                 _currentGroupByFunc = GroupByProject;
-                _groupCacheDic = GroupByProject(AllData);
+                _groupCacheDic = GroupByProject(_tasks);
 
             }
             else if (groupName == "priority")
             {
                 _currentGroupByFunc = GroupByPriority;
-                _groupCacheDic = GroupByPriority(AllData);
+                _groupCacheDic = GroupByPriority(_tasks);
 
             }
             else
             {    //default.
                 _currentGroupByFunc = GroupByPriority;
-                _groupCacheDic = GroupByPriority(AllData);
+                _groupCacheDic = GroupByPriority(_tasks);
             }
 
             AllTaskList.Clear();

@@ -380,7 +380,7 @@ namespace Pelrovel.im.ViewModel
                     LoadSubtask();
                 }
 
-                Service.UpdateSubtask(s);
+                Service.UpdateSubtask(s, false);
 
                 LoadSubtask();
             });
@@ -729,7 +729,7 @@ namespace Pelrovel.im.ViewModel
 
 
                         //避免跟repeatnotask 原来评论产生冲突
-                        List<TComment> comments = Service.GetCommentsByTask(CurrentTask.UUID);
+                        List<TComment> comments = Service.GetCommentsByTask(CurrentTask.UUID, null);
                         if (comments.Count > 0)
                         {
                             foreach (var comment in comments)
@@ -779,7 +779,7 @@ namespace Pelrovel.im.ViewModel
                         if (task != null)
                         {
                             task.HiddenAt = DateUtils.Now();
-                            Service.UpdateTask(task);
+                            Service.UpdateTask(task, false);
                         }
                         Service.SaveNewProject(newProject,false);
 

@@ -136,7 +136,7 @@ namespace Pelrovel.im.ViewModel
             var l = new List<TasksGroup>();
             // Both sides are lowered with ToLower, which uses the current culture; key must not be
             // null, or ToLower throws here.
-            List<Task> searchResult = nk.Where<Task>(
+            List<Task> searchResult = _tasks.Where<Task>(
                 P => {
                     return P.Title.ToLower().Contains(key.ToLower())  ||
                         (P.Note != null && P.Note.ToLower().Contains(key.ToLower()));
@@ -170,33 +170,33 @@ namespace Pelrovel.im.ViewModel
             CurrentGroupby = groupName;
             if (groupName == "starttime")
             {
-                this._currentGroupByFunc = this.GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(nk);
+                this._currentGroupByFunc = GroupByStartTime;
+                _groupCacheDic = GroupByStartTime(_tasks);
             }
             else if (groupName == "endtime")
             {
-                this._currentGroupByFunc = this.GroupByEndTime;
-                _groupCacheDic = GroupByEndTime(nk);
+                this._currentGroupByFunc = GroupByEndTime;
+                _groupCacheDic = GroupByEndTime(_tasks);
             }
             else if (groupName == "context")
             {
-                this._currentGroupByFunc = this.GroupByContext;
-                _groupCacheDic = GroupByContext(nk);
+                this._currentGroupByFunc = GroupByContext;
+                _groupCacheDic = GroupByContext(_tasks);
             }
             else if (groupName == "project")
             {
-                this._currentGroupByFunc = this.GroupByProject;
-                _groupCacheDic = GroupByProject(nk);
+                this._currentGroupByFunc = GroupByProject;
+                _groupCacheDic = GroupByProject(_tasks);
             }
             else if (groupName == "priority")
             {
-                this._currentGroupByFunc = this.GroupByPriority;
-                _groupCacheDic = GroupByPriority(nk);
+                this._currentGroupByFunc = GroupByPriority;
+                _groupCacheDic = GroupByPriority(_tasks);
             }
             else
             {
-                this._currentGroupByFunc = this.GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(nk);
+                this._currentGroupByFunc = GroupByStartTime;
+                _groupCacheDic = GroupByStartTime(_tasks);
             }
             Console.WriteLine("Group Time: {0}", (DateTime.Now - start).TotalMilliseconds);
           
@@ -659,28 +659,28 @@ namespace Pelrovel.im.ViewModel
             // Keeps tasks whose Attribute is "plan" and DataType is "task", that are Actived, have
             // no RepeatMode, and start before tomorrow, which includes every earlier day. Calling
             // Equals on the literal makes a null Attribute give false rather than throw.
-            nk = MainViewModel.PelrovelCache.AllLivedTasks.Where((task) => 
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where((task) => 
                 task != null && "plan".Equals(task.Attribute) && task.Actived && 
                 task.DataType.Equals("task") && task.RepeatMode == null &&
                 task.StartAt < startOfTomorrowMills).ToList();
             // 由于今天时需要显示之前的所有计划（到今天开始前）
-            for (int i = nk.Count - 1; i >= 0; i--)
+            for (int i = _tasks.Count - 1; i >= 0; i--)
             {
                 // The loop runs backwards so RemoveAt does not shift entries not yet visited. A
                 // task is dropped only when its project is found in the cache and is inactive; a
                 // task whose project is missing stays.
-                if (!string.IsNullOrWhiteSpace(nk[i].ProjectId))
+                if (!string.IsNullOrWhiteSpace(_tasks[i].ProjectId))
                 {
                     Task projectTask = MainViewModel.PelrovelCache.AllProjects.FirstOrDefault(
-                        p => p.UUID == nk[i].ProjectId);
+                        p => p.UUID == _tasks[i].ProjectId);
                     if (projectTask != null && projectTask.Status == Default.INACTIVE)
                     {
-                        nk.RemoveAt(i);
+                        _tasks.RemoveAt(i);
                     }
                 }
             }
             // Every remaining task is tagged with the today box before Sort runs.
-            nk.ForEach((each) => { each.CurrBox = BoxTypes.Today; });
+            _tasks.ForEach((each) => { each.CurrBox = BoxTypes.Today; });
             Sort();
         }
 

@@ -73,7 +73,7 @@ namespace Pelrovel.im.ViewModel
         public override Dictionary<string, List<Task>> Search(string key) {
             List<Task> _searchList = null;
 
-            _searchList = Tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) ||
+            _searchList = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) ||
                 (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             _oriDic = _currentGroupByFunc(_searchList);
 
@@ -111,35 +111,35 @@ namespace Pelrovel.im.ViewModel
             if (groupName == "starttime")
             {
                 _currentGroupByFunc = GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(Tasks);
+                _groupCacheDic = GroupByStartTime(_tasks);
 
             }
             else if (groupName == "endtime")
             {
                 _currentGroupByFunc = GroupByEndTime;
-                _groupCacheDic = GroupByEndTime(Tasks);
+                _groupCacheDic = GroupByEndTime(_tasks);
 
             }
             else if (groupName == "context")
             {
                 _currentGroupByFunc = GroupByContext;
-                _groupCacheDic = GroupByContext(Tasks);
+                _groupCacheDic = GroupByContext(_tasks);
 
             }
             else if (groupName == "project")
             {
                 _currentGroupByFunc = GroupByProject;
-                _groupCacheDic = GroupByProject(Tasks);
+                _groupCacheDic = GroupByProject(_tasks);
             }
             else if (groupName == "priority")
             {
                 _currentGroupByFunc = GroupByPriority;
-                _groupCacheDic = GroupByPriority(Tasks);
+                _groupCacheDic = GroupByPriority(_tasks);
             }
             else 
             {
                 _currentGroupByFunc = GroupByStartTime;
-                _groupCacheDic = GroupByStartTime(Tasks);
+                _groupCacheDic = GroupByStartTime(_tasks);
             }
 
             AllTaskList.Clear();
@@ -179,16 +179,16 @@ namespace Pelrovel.im.ViewModel
 
             long theDayAfterTomorrow = DateUtils.StartOfDayAfterTomorrowMills();
 
-            Tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(task =>
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(task =>
                 "plan".Equals(task.Attribute) && task.Actived && task.DataType.Equals("task") && task.RepeatMode == null &&
                 task.StartAt >= tomorrow && task.StartAt < theDayAfterTomorrow
               ).ToList();
 
             List<Task> inactiveProjectList = MainViewModel.PelrovelCache.AllProjects.Where(p => p.Status == "inactive" && p.DataType == "project" && p.StartAt >= tomorrow && p.StartAt < theDayAfterTomorrow).ToList();
 
-            Tasks.AddRange(inactiveProjectList);
+            _tasks.AddRange(inactiveProjectList);
 
-            Tasks.ForEach(each => each.CurrBox = DataAccess.Common.BoxTypes.Tomorrow);
+            _tasks.ForEach(each => each.CurrBox = DataAccess.Common.BoxTypes.Tomorrow);
 
             Sort();
         }

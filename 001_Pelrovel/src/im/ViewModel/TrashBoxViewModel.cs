@@ -67,8 +67,8 @@ namespace Pelrovel.im.ViewModel
 
             TasksGroups.Clear();
 
-            _allTask = MainViewModel.PelrovelCache.AllTrashedTasks.Where(p => p.DataType == "task").ToList();
-            _allTask.AddRange(Pelrovel.Business.Service.GetallTrasnehProjects());
+            _tasks = MainViewModel.PelrovelCache.AllTrashedTasks.Where(p => p.DataType == "task").ToList();
+            _tasks.AddRange(Pelrovel.Business.Service.GetallTrasnehProjects());
            
             _transhedGoals = Business.Service.GetTranshedGoals();
      
@@ -138,8 +138,8 @@ namespace Pelrovel.im.ViewModel
         public override void TagFilter(List<string> tags, bool showALL = false, bool showUnTag = false)
         {
             _currentGroupByFunc = GroupByTranshAt;
-            _allTask.Sort(TaskTrashComparer.GetInstance());
-            _groupCacheDic = _currentGroupByFunc(_allTask);
+            _tasks.Sort(TaskTrashComparer.GetInstance());
+            _groupCacheDic = _currentGroupByFunc(_tasks);
             _groupGoalDic = GroupByTranshAt(_transhedGoals);
 
             if (tags == null && !showALL && !showUnTag)
@@ -224,7 +224,7 @@ namespace Pelrovel.im.ViewModel
 
         public override Dictionary<string, List<Pelrovel.DataAccess.Task>> Search(string key)
         {
-            var filter = _allTask.Where(P => P.Title.ToLower().Contains(key.ToLower())
+            var filter = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower())
          || (P.Note != null && P.Note.ToLower().Contains(key.ToLower())));
 
             _oriDic = _currentGroupByFunc(filter.ToList());
@@ -276,9 +276,9 @@ namespace Pelrovel.im.ViewModel
         {
             this._currentGroupByFunc = GroupByTranshAt;
            
-            this._allTask.Sort(TaskTrashComparer.GetInstance());
+            this._tasks.Sort(TaskTrashComparer.GetInstance());
 
-            this._groupCacheDic = this._currentGroupByFunc(this._allTask);
+            this._groupCacheDic = this._currentGroupByFunc(this._tasks);
             this._groupGoalDic = GroupByTranshAt(this._transhedGoals);
 
             Dictionary<string, List<object>> temDic = GenerateTempDicIncludeGoal();
@@ -332,7 +332,7 @@ namespace Pelrovel.im.ViewModel
 
             new Action(() =>
             {
-                this._allTask.ForEach(p =>
+                this._tasks.ForEach(p =>
                 {
                     if (p.DataType == "project")
                     {

@@ -34,19 +34,19 @@ namespace Pelrovel.im.ViewModel
         {
             _contactList = MainViewModel.PelrovelCache.AllContact;
             TasksGroups.Clear();
-            _taskList = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "waiting" && t.Actived).ToList();
-            for (int i = _taskList.Count() - 1; i >= 0; i--)
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "waiting" && t.Actived).ToList();
+            for (int i = _tasks.Count() - 1; i >= 0; i--)
             {
-                if (!string.IsNullOrWhiteSpace(_taskList[i].ProjectId))
+                if (!string.IsNullOrWhiteSpace(_tasks[i].ProjectId))
                 {
-                    Pelrovel.DataAccess.Task task = MainViewModel.PelrovelCache.AllProjects.FirstOrDefault(p => p.UUID == _taskList[i].ProjectId);
+                    Pelrovel.DataAccess.Task task = MainViewModel.PelrovelCache.AllProjects.FirstOrDefault(p => p.UUID == _tasks[i].ProjectId);
                     if (task != null && task.Status == Default.INACTIVE)
                     {
-                        _taskList.RemoveAt(i);
+                        _tasks.RemoveAt(i);
                     }
                 }
             }
-            _taskList.ForEach(t =>
+            _tasks.ForEach(t =>
             {
                 if (t.AssignmentCount != 0)
                 {
@@ -61,7 +61,7 @@ namespace Pelrovel.im.ViewModel
 
         public override Dictionary<string, List<Pelrovel.DataAccess.Task>> Search(string key)
         {
-            List<Pelrovel.DataAccess.Task> _searchList = _taskList.Where(P => (P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower())))).ToList();
+            List<Pelrovel.DataAccess.Task> _searchList = _tasks.Where(P => (P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower())))).ToList();
             _oriDic = _currentGroupByFunc(_searchList);
             return _oriDic;
 
@@ -99,33 +99,33 @@ namespace Pelrovel.im.ViewModel
             if (groupName == "contact")
             {
                 _currentGroupByFunc = GroupByContact;
-                _groupCacheDic = GroupByContact(_taskList);
+                _groupCacheDic = GroupByContact(_tasks);
             }
             else if (groupName == "endtime")
             {
                 _currentGroupByFunc = GroupByEndTime;
-                _groupCacheDic = GroupByEndTime(_taskList);
+                _groupCacheDic = GroupByEndTime(_tasks);
             }
             else if (groupName == "context")
             {
                 _currentGroupByFunc = GroupByContext;
-                _groupCacheDic = GroupByContext(_taskList);
+                _groupCacheDic = GroupByContext(_tasks);
             }
             else if (groupName == "project")
             {
                 _currentGroupByFunc = GroupByProject;
-                _groupCacheDic = GroupByProject(_taskList);
+                _groupCacheDic = GroupByProject(_tasks);
             }
             else if (groupName == "priority")
             {
                 _currentGroupByFunc = GroupByPriority;
-                _groupCacheDic = GroupByPriority(_taskList);
+                _groupCacheDic = GroupByPriority(_tasks);
             }
             else
             {
                 //默认
                 _currentGroupByFunc = GroupByContact;
-                _groupCacheDic = GroupByContact(_taskList);
+                _groupCacheDic = GroupByContact(_tasks);
             }
 
             this.AllTaskList.Clear();

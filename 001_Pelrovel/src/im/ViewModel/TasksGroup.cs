@@ -3,7 +3,7 @@
  */
 using System.Collections.ObjectModel;
 
-namespace Pelrovel.im.Model
+namespace Pelrovel.im.ViewModel
 {
     public class TasksGroup
     {

@@ -1,10 +1,12 @@
 using System.ComponentModel;
 
-namespace Pelrovel.im.View
+namespace Ralvinia.Resources.Controls
 {
     public class SelectionItem : INotifyPropertyChanged
     {
         private bool _isSelectd;
+
+        public int Key { get; set; }
 
         public string Name { get; set; }
 
