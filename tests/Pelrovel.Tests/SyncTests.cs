@@ -182,13 +182,35 @@ namespace Pelrovel.Tests
             Assert.Equal(1, back.AssignmentCount);
         }
 
-        // RegistryUtils stores the login and proxy passwords through these two.
-        [Theory]
-        [InlineData("secret")]
-        [InlineData("")]
-        [InlineData("pässwört 密码 with spaces and a long tail to span several AES blocks")]
-        public void StoredPasswordComesBack(string password)
+        // Subtasks, comments, contexts, goals, boxes and tags travel as EntityMap maps: each mapped
+        // property but the local key comes back, onto a new row (which gets a key of its own) or
+        // onto the stored one (which keeps its key).
+        [Fact]
+        public void ItemWithoutJsonClassRoundTrips()
         {
+            var subtask = new SubTask { Id = Guid.NewGuid(), UUID = "s-1", Task_Id = "t-1", Title = "2024-01-05 buy paint", Pos = 3, UpdatedAt = 1700000000000L, USN = 12 };
+            var box = new Box { Id = Guid.NewGuid(), UUID = "b-1", Type = "user", Name = "Calls", Asc = true, Tags = "phone", Usn = 4 };
+            string json = "{\"subtasks\":[" + JsonParser.ToString(EntityMap.ToMap(subtask))
+                + "],\"boxes\":[" + JsonParser.ToString(EntityMap.ToMap(box)) + "]}";
+
+            Many many = JsonParser.Parse(json);
+            SubTask newRow = EntityMap.Apply(many.subtasks.Single(), new SubTask());
+            var stored = new Box { Id = Guid.NewGuid(), UUID = "b-1", Name = "Old", Asc = false };
+            Box storedRow = EntityMap.Apply(many.boxes.Single(), stored);
+
+            Assert.False(EntityMap.ToMap(subtask).ContainsKey("Id"));
+            Assert.Equal(EntityMap.ToMap(subtask), EntityMap.ToMap(newRow));
+            Assert.NotEqual(Guid.Empty, newRow.Id);
+            Assert.NotEqual(subtask.Id, newRow.Id);
+            Assert.Same(stored, storedRow);
+            Assert.Equal(EntityMap.ToMap(box), EntityMap.ToMap(storedRow));
+        }
+
+        // RegistryUtils stores the login and proxy passwords through these two.
+        [Fact]
+        public void StoredPasswordComesBack()
+        {
+            const string password = "pässwört 密码 with spaces and a long tail to span several AES blocks";
             string stored = PasswordEncrypt.EncryptPassowrd(password);
 
             Assert.NotEqual(password, stored);

@@ -8,7 +8,8 @@
  * queued op with the item's current state; answer: ResponseResult<TimestampForTask> with the
  * item's new usn), GET avatars/{user id}, POST agent/exceptions.
  * Synced here are the items the JSON classes carry: the user's settings (PartUser), projects,
- * tasks, daily reviews and guides, and notices downloaded.
+ * tasks, daily reviews and guides, and notices downloaded; subtasks, comments, contexts, goals,
+ * boxes and tags, which have no JSON class, go as EntityMap maps.
  */
 using System;
 using System.Collections.Generic;
@@ -174,7 +175,8 @@ namespace Pelrovel.Business
 
         /// <summary>
         /// Sends the queued ops one by one with the item's current state (none when the item is
-        /// gone), the user's first, then projects, tasks, daily reviews and guides. An op the server
+        /// gone), the user's first, then contexts, goals, tags, boxes, projects, tasks, subtasks,
+        /// comments, daily reviews and guides. An op the server
         /// took is deleted and the item gets the server's usn; the first refusal stops the upload
         /// and leaves the rest queued (after a conflict the next download brings the newer state).
         /// </summary>
@@ -189,6 +191,14 @@ namespace Pelrovel.Business
                     {
                         return;
                     }
+                }
+                // A tag keeps no usn.
+                if (!UploadItems(Service.GetContextOpLogs(), op => Service.GetContextByUUID(op.ItemID), (context, usn) => UsnOp.UpdateContext(context.UUID, usn))
+                    || !UploadItems(Service.GetGoalOpLogs(), op => Service.GetGoalByUUID(op.ItemID), (goal, usn) => UsnOp.UpdateGoal(goal.UUID, usn))
+                    || !UploadItems(Service.GetTagOpLogs(), op => Service.GetTagByUUID(op.ItemID), (tag, usn) => { })
+                    || !UploadItems(Service.GetBoxOpLogs(), op => Service.GetBoxByUUID(op.ItemID), (box, usn) => UsnOp.UpdateBox(box.UUID, usn)))
+                {
+                    return;
                 }
                 foreach (OpLog op in Service.GetProjectOpLogs())
                 {
@@ -211,6 +221,11 @@ namespace Pelrovel.Business
                     {
                         return;
                     }
+                }
+                if (!UploadItems(Service.GetSubtaskOpLogs(), op => Service.GetSubtaskByUUID(op.ItemID, op.ExtraID), (subtask, usn) => UsnOp.UpdateSubtaskUsn(subtask.UUID, subtask.Repeat_No, usn))
+                    || !UploadItems(Service.GetCommentOpLogs(), op => Service.GetCommentByUUID(op.ItemID), (comment, usn) => UsnOp.UpdateCommentUsn(comment.UUID, usn)))
+                {
+                    return;
                 }
                 foreach (OpLog op in Service.GetDailyReviewLogs())
                 {
@@ -305,6 +320,19 @@ namespace Pelrovel.Business
             return true;
         }
 
+        private bool UploadItems<T>(List<OpLog> ops, Func<OpLog, T> find, Action<T, long> updateUsn) where T : EntityObject
+        {
+            foreach (OpLog op in ops)
+            {
+                T item = find(op);
+                if (!Upload(op, item == null ? null : EntityMap.ToMap(item), usn => updateUsn(item, usn)))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         private static void SaveDownloaded(Many many)
         {
             if (many.user != null)
@@ -336,6 +364,13 @@ namespace Pelrovel.Business
             {
                 many.notices.ForEach(SaveDownloadedNotice);
             }
+            SaveDownloadedItems(many.contexts, (TContext c) => Service.GetContextByUUID(c.UUID), c => c.UpdatedAt, c => Service.SaveNewContext(c, true), c => Service.UpdateContext(c, true));
+            SaveDownloadedItems(many.goals, (Goal g) => Service.GetGoalByUUID(g.UUID), g => g.Updated, g => Service.SaveNewGoal(g, true), g => Service.UpdateGoal(g, true));
+            SaveDownloadedItems(many.tags, (Tag t) => Service.GetTagByUUID(t.UUID), t => t.UpdatedAt, t => Service.SaveNewTag(t, true), t => Store(t, false));
+            // A box has no timestamp: its usn tells which copy is newer, as the user's does.
+            SaveDownloadedItems(many.boxes, (Box b) => Service.GetBoxByUUID(b.UUID), b => b.Usn, b => Store(b, true), b => Store(b, false));
+            SaveDownloadedItems(many.subtasks, (SubTask s) => Service.GetSubtaskByUUID(s.UUID, s.Repeat_No), s => s.UpdatedAt, s => Store(s, true), s => Service.UpdateSubtask(s, true));
+            SaveDownloadedItems(many.comments, (TComment c) => Service.GetCommentByUUID(c.UUID), c => c.UpdatedAt, c => Store(c, true), c => Store(c, false));
         }
 
         // A stored item changed here later than the server's copy is kept: its queued op sends it.
@@ -420,6 +455,27 @@ namespace Pelrovel.Business
             {
                 guide.Id = local.Id;
                 Store(guide, false);
+            }
+        }
+
+        private static void SaveDownloadedItems<T>(List<Dictionary<string, string>> maps, Func<T, T> findStored, Func<T, long> updated, Action<T> saveNew, Action<T> update) where T : EntityObject, new()
+        {
+            if (maps == null)
+            {
+                return;
+            }
+            foreach (Dictionary<string, string> map in maps)
+            {
+                T item = EntityMap.Apply(map, new T());
+                T stored = findStored(item);
+                if (stored == null)
+                {
+                    saveNew(item);
+                }
+                else if (updated(stored) <= updated(item))
+                {
+                    update(EntityMap.Apply(map, stored));
+                }
             }
         }
 

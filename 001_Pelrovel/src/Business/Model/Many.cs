@@ -1,7 +1,8 @@
 /*
  * One page of a download: the items that changed on the server after the usn the client sent.
  * usn is the highest usn in this page and max_usn the account's current highest usn; while usn is
- * below max_usn there is more to fetch.
+ * below max_usn there is more to fetch. The items without a JSON class of their own come as
+ * EntityMap maps (property name -> value, read as text).
  */
 using System.Collections.Generic;
 using Pelrovel.im.Domain.Model;
@@ -25,5 +26,17 @@ namespace Pelrovel.Business.Model
         public List<JsonGuide> guides { get; set; }
 
         public List<JsonNotice> notices { get; set; }
+
+        public List<Dictionary<string, string>> subtasks { get; set; }
+
+        public List<Dictionary<string, string>> comments { get; set; }
+
+        public List<Dictionary<string, string>> contexts { get; set; }
+
+        public List<Dictionary<string, string>> goals { get; set; }
+
+        public List<Dictionary<string, string>> boxes { get; set; }
+
+        public List<Dictionary<string, string>> tags { get; set; }
     }
 }

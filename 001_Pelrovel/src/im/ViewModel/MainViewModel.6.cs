@@ -239,6 +239,14 @@ namespace Pelrovel.im.ViewModel
                     var date = DateTime.Now;
                     RegistryUtils.SetCheckTimeZoneDate(DateUtils.TotalMilliseconds(date.Date));
 
+                    // The day last planned has no review yet: remind to review it.
+                    DateTime planDate;
+                    if (DateTime.TryParse(Domain.Service.RegistryOp.GetRegistry().CrtDailyPlanDate, out planDate) && planDate.Date < date.Date
+                        && Service.GetDailyReviewByDate(planDate.ToString("yyyyMMdd")) == null)
+                    {
+                        Messenger.Default.Send(new Application.Messages.ReviewingMessage.CheckHistoryReviewMessage { HistoryDate = planDate.Date });
+                    }
+
                     var plannings = PelrovelCache.UserInfo.DailyPlanningTimes.Split(new char[] { ',' }).ToList();
                     var reviews = PelrovelCache.UserInfo.DailyReviewTimes.Split(new char[] { ',' }).ToList();
 
