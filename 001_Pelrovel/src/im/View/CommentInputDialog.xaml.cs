@@ -16,7 +16,7 @@ using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.View;
 using System.Windows.Controls.Primitives;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace Pelrovel.im.View {

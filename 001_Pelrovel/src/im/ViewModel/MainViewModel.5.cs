@@ -14,7 +14,7 @@ using Pelrovel.im.Application.Messages;
 using Pelrovel.im.Application.ViewModel.ViewModelHelper;
 using Pelrovel.Business;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using Pelrovel.im.ViewModel.ViewModelHelper;
 using NLog;

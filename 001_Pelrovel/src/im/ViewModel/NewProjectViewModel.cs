@@ -3,7 +3,7 @@ using Pelrovel.DataAccess.Common;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.Application.DateHelper;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using System;

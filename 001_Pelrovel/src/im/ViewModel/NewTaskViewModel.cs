@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Pelrovel.im.Utility;
 using Pelrovel.DataAccess;
 using Pelrovel.DataAccess.Util;
