@@ -37,17 +37,7 @@ namespace System.Data.SqlServerCe
 
         public override string DataSource
         {
-            get
-            {
-                if (_inner != null)
-                {
-                    return _inner.DataSource;
-                }
-                var builder = new DbConnectionStringBuilder();
-                builder.ConnectionString = _connectionString;
-                object dataSource;
-                return builder.TryGetValue("Data Source", out dataSource) ? (string)dataSource : string.Empty;
-            }
+            get { return _inner == null ? string.Empty : _inner.DataSource; }
         }
 
         public override string ServerVersion

@@ -2,6 +2,7 @@
 // a named, typed parameter value that SqlCeCommand hands on to the provider's own parameter.
 using System.Data;
 using System.Data.Common;
+using System.Data.SqlClient;
 
 namespace System.Data.SqlServerCe
 {
@@ -17,7 +18,7 @@ namespace System.Data.SqlServerCe
         public SqlCeParameter(string parameterName, SqlDbType dbType, int size) : this()
         {
             ParameterName = parameterName;
-            DbType = ToDbType(dbType);
+            DbType = new SqlParameter { SqlDbType = dbType }.DbType;
             Size = size;
         }
 
@@ -34,20 +35,6 @@ namespace System.Data.SqlServerCe
         public override void ResetDbType()
         {
             DbType = DbType.String;
-        }
-
-        private static DbType ToDbType(SqlDbType type)
-        {
-            switch (type)
-            {
-                case SqlDbType.BigInt: return DbType.Int64;
-                case SqlDbType.Int: return DbType.Int32;
-                case SqlDbType.Bit: return DbType.Boolean;
-                case SqlDbType.DateTime: return DbType.DateTime;
-                case SqlDbType.UniqueIdentifier: return DbType.Guid;
-                case SqlDbType.NChar: return DbType.StringFixedLength;
-                default: return DbType.String;
-            }
         }
     }
 }

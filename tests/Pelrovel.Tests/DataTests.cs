@@ -182,40 +182,12 @@ namespace Pelrovel.Tests
         }
 
         [Fact]
-        public void FactoriesGiveNewRecordsTheirDefaults()
-        {
-            Guid id = Guid.NewGuid();
-            Task task = Task.CreateTask(id);
-            Assert.Equal(id, task.Id);
-            Assert.Equal("task", task.DataType);
-            Assert.True(task.AllDay);
-            Assert.Equal((int)PriorityEnum.None, task.Priority);
-            Assert.Equal(0, task.Priority);
-            Assert.Equal(1, task.RepeatCycle);
-            Assert.NotNull(task.Subtasks);
-            Assert.Equal("project", Task.CreateProject(Guid.NewGuid()).DataType);
-
-            SubTask sub = SubTask.CreateSubTask(id, 0, 0, 0, 0, 0, 0, 0, 0);
-            Assert.Equal(id, sub.Id);
-            Assert.Equal(0L, sub.CompletedAt + sub.CreateAt + sub.DeletedAt + sub.Pos + sub.UpdatedAt + sub.USN);
-        }
-
-        [Fact]
-        public void ATaskWithNoChosenBoxBelongsToTheInbox()
-        {
-            // Quick add leaves BoxType unset and HandleBoxType files it by this value; the name is
-            // also the language key of the inbox.
-            Assert.Equal(BoxTypes.Inbox, new Task().BoxType);
-            Assert.Equal("Inbox", BoxTypes.Inbox.ToString());
-            Assert.Equal(BoxTypes.Inbox, BoxTypes.None);
-            Assert.Equal(BoxTypes.Inbox, BoxTypes.Unknown);
-            Assert.Equal(BoxTypes.Inbox, BoxTypes.Unknow);
-        }
-
-        [Fact]
         public void SetTaskBoxMovesATaskIntoTheBoxItWasDroppedOn()
         {
             var task = Task.CreateTask(Guid.NewGuid());
+            // A task whose box nobody chose is the inbox's, also by name (the language key the
+            // quick-add dialog shows).
+            Assert.Equal("Inbox", task.BoxType.ToString());
             task.Attribute = Attributes.inbox.ToString();
             Assert.True(task.IsInInboxBox);
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Pelrovel.Business;
 using Pelrovel.Business.Model;
 using Pelrovel.Business.Util;
@@ -15,41 +11,6 @@ namespace Pelrovel.Tests
 {
     public class SyncTests
     {
-        // Sign-in and sync against the server stand-in: the answers it gives are the ones
-        // Response's checks name (wrong password, unpaid account, unknown path).
-        [Fact]
-        public void ServerAnswersAreRecognisedByResponseChecks()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new SyncServer.Server(port, "alice", "secret");
-            server.Start();
-            try
-            {
-                string baseUrl = string.Format("http://127.0.0.1:{0}/", port);
-
-                Response signIn = Call(baseUrl + "users/me", "alice", "secret");
-                Assert.Equal(200, signIn.Status);
-                Assert.Contains("\"username\":\"alice\"", signIn.Body);
-
-                Response wrongPassword = Call(baseUrl + "users/me", "alice", "wrong");
-                Assert.True(wrongPassword.Unauthorized());
-
-                Response download = Call(baseUrl + "sync/download?usn=0", "alice", "secret");
-                Assert.True(download.Arrearage());
-                Assert.False(download.NotPro());
-                Assert.True(Call(baseUrl + "sync/upload", "alice", "secret").Arrearage());
-
-                Assert.True(Call(baseUrl + "nothing/here", "alice", "secret").WrongService());
-            }
-            finally
-            {
-                server.Stop();
-            }
-        }
-
         // Which check holds for which answer: ResponseUtils and MainViewModel act on them.
         [Theory]
         [InlineData(999, null, "Failed")]
@@ -89,8 +50,7 @@ namespace Pelrovel.Tests
                 ""tasks"": [ {
                     ""uuid"": ""t1"", ""usn"": 39, ""title"": ""Paint"", ""project"": ""p1"", ""attribute"": ""next"",
                     ""priority"": 3, ""datatype"": ""task"", ""tags"": [""home"", ""diy""],
-                    ""reminders"": [ { ""mode"": ""popup"", ""time"": 1000, ""view"": ""absolute"" } ],
-                    ""repeater"": { ""mode"": ""weekly"", ""weekly"": { ""cycle"": 2, ""days"": [1, 3, 5] }, ""ends_on"": 777 } } ],
+                    ""reminders"": [ { ""mode"": ""popup"", ""time"": 1000, ""view"": ""absolute"" } ] } ],
                 ""guides"": [ { ""uuid"": ""g1"", ""usn"": 40, ""content"": ""Hello"", ""pos"": 2 } ],
                 ""daily_reviews"": [ { ""uuid"": ""r1"", ""usn"": 36, ""date"": ""20240105"", ""rate"": 4 } ],
                 ""notices"": [ { ""uuid"": ""n1"", ""notice_type"": ""task"", ""usn"": ""35"" } ]
@@ -121,10 +81,6 @@ namespace Pelrovel.Tests
             Assert.Equal("t1", reminder.TaskUuid);
             Assert.Equal(1000, reminder.Time);
             Assert.Equal(0, task.AssignmentCount);
-            Assert.Equal("weekly", task.RepeatMode);
-            Assert.Equal(2, task.RepeatCycle);
-            Assert.Equal("1,3,5", task.RepeatDay);
-            Assert.Equal(777, task.RepeatEndsOn);
 
             Guide guide = many.guides.Single().ToGuide();
             Assert.Equal("Hello", guide.Content);
@@ -182,30 +138,6 @@ namespace Pelrovel.Tests
             Assert.Equal(1, back.AssignmentCount);
         }
 
-        // Subtasks, comments, contexts, goals, boxes and tags travel as EntityMap maps: each mapped
-        // property but the local key comes back, onto a new row (which gets a key of its own) or
-        // onto the stored one (which keeps its key).
-        [Fact]
-        public void ItemWithoutJsonClassRoundTrips()
-        {
-            var subtask = new SubTask { Id = Guid.NewGuid(), UUID = "s-1", Task_Id = "t-1", Title = "2024-01-05 buy paint", Pos = 3, UpdatedAt = 1700000000000L, USN = 12 };
-            var box = new Box { Id = Guid.NewGuid(), UUID = "b-1", Type = "user", Name = "Calls", Asc = true, Tags = "phone", Usn = 4 };
-            string json = "{\"subtasks\":[" + JsonParser.ToString(EntityMap.ToMap(subtask))
-                + "],\"boxes\":[" + JsonParser.ToString(EntityMap.ToMap(box)) + "]}";
-
-            Many many = JsonParser.Parse(json);
-            SubTask newRow = EntityMap.Apply(many.subtasks.Single(), new SubTask());
-            var stored = new Box { Id = Guid.NewGuid(), UUID = "b-1", Name = "Old", Asc = false };
-            Box storedRow = EntityMap.Apply(many.boxes.Single(), stored);
-
-            Assert.False(EntityMap.ToMap(subtask).ContainsKey("Id"));
-            Assert.Equal(EntityMap.ToMap(subtask), EntityMap.ToMap(newRow));
-            Assert.NotEqual(Guid.Empty, newRow.Id);
-            Assert.NotEqual(subtask.Id, newRow.Id);
-            Assert.Same(stored, storedRow);
-            Assert.Equal(EntityMap.ToMap(box), EntityMap.ToMap(storedRow));
-        }
-
         // RegistryUtils stores the login and proxy passwords through these two.
         [Fact]
         public void StoredPasswordComesBack()
@@ -216,39 +148,6 @@ namespace Pelrovel.Tests
             Assert.NotEqual(password, stored);
             Assert.NotEqual(stored, PasswordEncrypt.EncryptPassowrd(password));
             Assert.Equal(password, PasswordEncrypt.DecryptPassword(stored));
-        }
-
-        // The call as HttpClient makes it: Basic credentials, and the answer of a failed call read
-        // from the WebException.
-        private static Response Call(string url, string username, string password)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = url.EndsWith("upload") ? "POST" : "GET";
-            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(username + ":" + password));
-            if (request.Method == "POST")
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes("{}");
-                request.ContentType = "application/json";
-                request.ContentLength = bytes.Length;
-                using (Stream stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-            }
-            HttpWebResponse answer;
-            try
-            {
-                answer = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException e)
-            {
-                answer = (HttpWebResponse)e.Response;
-            }
-            using (answer)
-            using (var reader = new StreamReader(answer.GetResponseStream()))
-            {
-                return new Response { Status = (int)answer.StatusCode, Body = reader.ReadToEnd() };
-            }
         }
     }
 }

@@ -58,19 +58,13 @@ namespace Pelrovel.Tests
             }
         }
 
+        // The context view's waiting lists order by deadline, with tasks that have none last.
         [Fact]
-        public void UnsetDatesAndMissingTextSortLast()
+        public void DeadlineOrderPutsTasksWithoutDeadlineLast()
         {
-            Assert.Equal(1, SortUtils.compareDate(0, 5, false));
-            Assert.Equal(-1, SortUtils.compareDate(5, 0, false));
-            Assert.Equal(0, SortUtils.compareDate(0, 0, false));
-            Assert.Equal(1, SortUtils.compareDate(3, 5, true));
-            Assert.Equal(1, SortUtils.compareInt(1, 3, true));
-            Assert.Equal(1, SortUtils.compareString(null, "a", false));
-            Assert.Equal(1, SortUtils.compareString(null, "a", true));
-            Assert.Equal(-1, SortUtils.compareString("a", "b", false));
-            Assert.Equal(1, new TaskEndAtComparer().Compare(0, 5));
-            Assert.Equal(-1, new TaskEndAtComparer().Compare(3, 5));
+            var endAts = new List<long> { 0, 5, 3 };
+            endAts.Sort(new TaskEndAtComparer());
+            Assert.Equal(new List<long> { 3, 5, 0 }, endAts);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.VisualBasic.ApplicationServices;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace Pelrovel.im
 {

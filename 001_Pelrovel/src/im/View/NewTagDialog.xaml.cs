@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using GalaSoft.MvvmLight.Messaging;
 using Pelrovel.Business;
 using Pelrovel.DataAccess;
 using Pelrovel.im.View.BaseContentControl;
@@ -30,7 +29,6 @@ namespace Pelrovel.im.View
 
             if (Service.GetTagByName(name) != null)
             {
-                Messenger.Default.Send(App.Message("alert_msg_project_same_name_exists"));
                 return;
             }
 

@@ -2,7 +2,7 @@
  * Backs the inbox screen as one shared view model. Its constructor fills the theme, project,
  * context, tag, priority and box pick lists once, and registers for guide-refresh messages that
  * rebuild the theme list. RegetTask copies inbox tasks from MainViewModel.PelrovelCache into
- * _innerTasks, which Search and Group then read, and Group copies them into AllTaskList for
+ * _tasks, which Search and Group then read, and Group copies them into AllTaskList for
  * display. Whether the theme reminder shows comes from CheckShieldUserList, which looks up the
  * current account in a ';'-separated shield list that DeleteReminder appends to.
  */
@@ -313,7 +313,7 @@ namespace Pelrovel.im.ViewModel
 
         /// <summary>
         /// Replaces the displayed tasks with the given ones in their given order, without touching
-        /// _innerTasks.
+        /// _tasks.
         /// </summary>
         public void SetTasks(IList<Pelrovel.DataAccess.Task> tasks)
         {
@@ -339,7 +339,7 @@ namespace Pelrovel.im.ViewModel
         public override Dictionary<string, List<Pelrovel.DataAccess.Task>> Search(string key)
         {
             // Case-insensitive substring match on Title, or on Note where Note is not null, over
-            // _innerTasks as last filled by RegetTask.
+            // _tasks as last filled by RegetTask.
             List<Pelrovel.DataAccess.Task> t = _tasks.Where(P => P.Title.ToLower().Contains(key.ToLower()) || (P.Note != null && P.Note.ToLower().Contains(key.ToLower()))).ToList();
             Dictionary<string, List<Pelrovel.DataAccess.Task>> dictionaryResult = new Dictionary<string, List<Pelrovel.DataAccess.Task>>();
             // Returns an empty dictionary when nothing matches; otherwise all hits go under one
@@ -352,7 +352,7 @@ namespace Pelrovel.im.ViewModel
         }
 
         /// <summary>
-        /// groupName is not used: the inbox always shows _innerTasks as one flat list in their
+        /// groupName is not used: the inbox always shows _tasks as one flat list in their
         /// current order.
         /// </summary>
         public override void Group(string groupName)

@@ -1,10 +1,10 @@
 /*
  * Builds the today list from the shared task cache. LoadTaskGroups, reached through ReloadTasks
- * and RefreshView, filters the cached tasks into nk and then calls Sort. Group buckets nk with one
+ * and RefreshView, filters the cached tasks into _tasks and then calls Sort. Group buckets _tasks with one
  * of five static grouping functions and stores that function so Search can regroup the same way.
  * It then flattens the buckets into AllTaskList as a header item followed by that group's tasks.
  * Every grouping puts tasks marked Now first, ordered by Pos, and adds a bucket only when it is
- * non-empty. Tasks typed by the user are broadcast through the Messenger and are not added to nk
+ * non-empty. Tasks typed by the user are broadcast through the Messenger and are not added to _tasks
  * here.
  */
 using System;
@@ -147,7 +147,7 @@ namespace Pelrovel.im.ViewModel
         }
 
         /// <summary>
-        /// Reloading comes first, so nk is already rebuilt when the base refresh runs.
+        /// Reloading comes first, so _tasks is already rebuilt when the base refresh runs.
         /// </summary>
         public override void RefreshView() {
             this.ReloadTasks();
@@ -594,7 +594,7 @@ namespace Pelrovel.im.ViewModel
         /// <summary>
         /// The text is parsed by Task.CreateTask, and nothing is sent when the parsed title is
         /// blank. Otherwise the task is put in the today box and passed through HandleBoxType. It
-        /// is then broadcast to Messenger recipients registered for Task; nk is not changed here.
+        /// is then broadcast to Messenger recipients registered for Task; _tasks is not changed here.
         /// </summary>
         private void AddATask(string taskString)
         {
