@@ -620,6 +620,13 @@ namespace Pelrovel.im
                 }), System.Windows.Threading.DispatcherPriority.Background, null);
             }); 
 
+            // A tag chosen in the tag filter unchecks "All" and "Untagged"
+            Messenger.Default.Register<ClearTagStatusMessage>(this, m =>
+            {
+                this.tagAllRb.IsChecked = false;
+                this.tagUnTaggedRb.IsChecked = false;
+            });
+
             //显示查看是否复盘当日计划的MessageView窗体
             Messenger.Default.Register<CheckHistoryReviewMessage>(this, m =>
             {
