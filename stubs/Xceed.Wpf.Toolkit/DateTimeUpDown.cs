@@ -1,7 +1,7 @@
 // Stand-in for Xceed.Wpf.Toolkit (the NuGet package is not served here): DateTimeUpDown is a plain
 // text box for a date and time under the toolkit's XAML namespace, which is all
-// ScheduleSettingControl uses of it. Value is shown in FormatString; typed text that parses in it
-// sets Value, keeping Value's date when the format shows only a time.
+// ScheduleSettingControl and ReminderCalender use of it. Value is shown in FormatString; typed
+// text that parses in it sets Value, keeping Value's date when the format shows only a time.
 using System;
 using System.Globalization;
 using System.Windows;

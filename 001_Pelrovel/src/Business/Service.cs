@@ -50,11 +50,11 @@ namespace Pelrovel.Business
             }
         }
 
-        public static List<Filter> GetAllNotDeletedAndNotHiddenAndUserBoxes()
+        public static List<Box> GetAllNotDeletedAndNotHiddenAndUserBoxes()
         {
             using (var db = CreateDb())
             {
-                var list = db.Filter.Where(b => b.Deleted == 0 && b.Hidden == 0).OrderBy(b => b.Pos).ToList();
+                var list = db.Box.Where(b => b.DeletedAt == 0 && b.HiddenAt == 0 && b.Type == Default.BoxType_User).OrderBy(b => b.POS).ToList();
                 return list;
             }
         }

@@ -58,7 +58,7 @@ namespace Pelrovel.im.Model
             };
         }
 
-        public static Box BuildBox(Filter filter)
+        public static Box BuildBox(Pelrovel.DataAccess.Box filter)
         {
             return new Box
             {

@@ -137,6 +137,13 @@ namespace Pelrovel.im.View
             main.foreBorder.Visibility = Visibility.Visible;
         }
 
+        // The one instance is hidden, not closed, so that it can be shown again.
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = true;
+            Visibility = Visibility.Collapsed;
+        }
+
         private void cancelBtn_Click(object sender, RoutedEventArgs e)
         {
             ContextName = OriginalName;

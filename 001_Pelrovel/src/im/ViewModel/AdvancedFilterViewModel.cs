@@ -453,7 +453,7 @@ namespace Pelrovel.im.ViewModel
                 return "deadline";
             if (orderby == "priority")
                 return "priority";
-            return "start_at";
+            return "starttime";
         }
         #endregion
     }

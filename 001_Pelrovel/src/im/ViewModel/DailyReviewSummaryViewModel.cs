@@ -170,8 +170,8 @@ namespace Pelrovel.im.ViewModel
             DailyReview drModel = Service.GetDailyReviewByDate(_reviewdate.ToString("yyyyMMdd"));
             if (drModel != null)
             {
-                Score = drModel.Rate;
                 Notes = drModel.Notes;
+                Score = drModel.Rate;
                 CurrSummaryInfo = drModel.Notes;
             }
             else
@@ -232,7 +232,7 @@ namespace Pelrovel.im.ViewModel
         /// <returns></returns>
         public static DailyReviewSummaryViewModel CreateInstance(DateTime reviewdate, List<Task> taskList)
         {
-            if (_instance == null)
+            if (_instance == null || _instance._reviewdate != reviewdate)
                 _instance = new DailyReviewSummaryViewModel(reviewdate);
             _instance.LoadData(taskList);
             return _instance;

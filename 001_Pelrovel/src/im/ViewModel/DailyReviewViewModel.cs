@@ -236,6 +236,7 @@ namespace Pelrovel.im.ViewModel
             {
                 _instance = new DailyReviewViewModel(reviewDate);
             }
+            _instance._reviewDate = reviewDate;
             _instance.LoadData();
             return _instance;
         }

@@ -41,10 +41,10 @@ namespace Pelrovel.im.ViewModel
         private static string _daily = App.Message("GroupTitleSchedule_Daily");
         private static FilterDetailViewModel _instance = null;
 
-        public Filter CurrFilter { get; set; }
+        public Pelrovel.DataAccess.Box CurrFilter { get; set; }
 
 
-        public static FilterDetailViewModel CreateInstance(Filter filter)
+        public static FilterDetailViewModel CreateInstance(Pelrovel.DataAccess.Box filter)
         {
             if (_instance == null)
             {
@@ -90,7 +90,7 @@ namespace Pelrovel.im.ViewModel
             {
                 List<string> orderBys = CurrFilter.OrderBy.Split(',').ToList();
                 string orderByColumn = orderBys[0];
-                string ascOrDesc = orderBys[1];
+                string ascOrDesc = CurrFilter.Asc ? "asc" : "desc";
                 bool isAsc = false;
                 if (ascOrDesc == "asc")
                 {

@@ -122,7 +122,7 @@ namespace Pelrovel.im.ViewModel
 					}
 				}
 				else if (_currentBoxType == BoxTypes.Filter) {
-					Filter filter=Service.GetFilterByUUID(CurrentNavigation.Box.UUID);
+					DataAccess.Box filter=Service.GetBoxByUUID(CurrentNavigation.Box.UUID);
 					FilterQuery fiq = new FilterQuery(filter);
 
 					tempTaskList = _taskList.Where<DataAccess.Task>(t => IsFitThisFilter(t, fiq)).ToList();
@@ -133,7 +133,7 @@ namespace Pelrovel.im.ViewModel
 					}
 					List<string> orderby= filter.OrderBy.Split(',').ToList<string>();
 					string content=orderby[0];
-					string Sort=orderby[1];
+					string Sort=filter.Asc ? "asc" : "desc";
 					tempTaskList.Sort(new TaskCustomComparer(content,Sort=="asc"));//filter做任务排序
 
 				}

@@ -117,7 +117,7 @@ namespace Pelrovel.im.ViewModel
             {
                 return;
             }
-            if (task.DataType != "project" || (task.DataType == "project" && !this._taskList.Any(t => t.ProjectId == task.UUID &&t.UUID!=task.UUID&& task.CompletedAt!=0)))
+            if (task.DataType != "project" || (task.DataType == "project" && !this._taskList.Any(t => t.ProjectId == task.UUID &&t.UUID!=task.UUID&& t.CompletedAt==0)))
             {
                 if (task.DataType == "project")
                 {

@@ -245,7 +245,7 @@ namespace Pelrovel.im.ViewModel
 
         protected void OpenFilter(BoxTypes box, PelrovelViewModelBase parent = null, string uuid = null)
         {
-            Filter fil = Service.GetFilterByUUID(uuid);
+            Pelrovel.DataAccess.Box fil = Service.GetBoxByUUID(uuid);
             PelrovelViewModelBase view = null;
 
             view = FilterDetailViewModel.CreateInstance(fil);

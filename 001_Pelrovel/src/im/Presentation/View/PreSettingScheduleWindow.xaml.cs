@@ -59,7 +59,7 @@ namespace Pelrovel.im.Presentation.View
             {
                 var user = ViewModel.MainViewModel.PelrovelCache.UserInfo;
                 user.RemindDailyPlan = true;
-                user.RemindDailyPlan = true;
+                user.RemindDailyReview = true;
                 user.PlanReviewRemindOnWeekends = cbIsRemindWeekends.IsChecked;
                 user.WorkingStartTime = WorkingHoursStartCmb.SelectedValue.ToString();
                 user.WorkingEndTime = WorkingHoursEndCmb.SelectedValue.ToString();
