@@ -30,11 +30,6 @@ namespace SyncServer
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void Listen()
         {
             while (true)
@@ -46,7 +41,7 @@ namespace SyncServer
                 }
                 catch (Exception)
                 {
-                    return; // stopped
+                    return;
                 }
                 Answer(context);
             }

@@ -37,7 +37,6 @@ namespace Ralvinia.Resources.Controls
             HookClick("PART_SettingMenuItem", (s, e) => Raise(OnClickSettingMenuItem, s, e));
             HookClick("PART_PlanMenuItem", (s, e) => Raise(OnClickPlanMenuItem, s, e));
             HookClick("PART_ReviewMenuItem", (s, e) => Raise(OnClickReviewMenuItem, s, e));
-            HookClick("PART_PerformanceMenuItem", (s, e) => Raise(OnClickPerformanceMenuItem, s, e));
             HookClick("PART_NewContextMenuItem", (s, e) => Raise(OnClickNewContextMenuItem, s, e));
             HookClick("PART_NewTagMenuItem", (s, e) => Raise(OnClickNewTagMenuItem, s, e));
             HookClick("PART_NewProjectMenuItem", (s, e) => Raise(OnClickNewProjectMenuItem, s, e));

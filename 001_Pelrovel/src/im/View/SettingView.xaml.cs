@@ -1,20 +1,16 @@
 /*
  * The settings page MainWindow shows over its content while MainViewModel.IsSetting is true. It
  * edits the two global hotkeys (typing a key combination into a box records it), the language, the
- * daily plan and review reminder times (MainViewModel.ReminderSchedulerVM), the quick-add prompts
- * (MainViewModel.GuideVM) and whether Pelrovel starts at logon (a shortcut in the Startup folder).
- * InitValues loads the stored values; Save applies and stores them and closes the page, Back closes
+ * daily plan and review reminder times (MainViewModel.ReminderSchedulerVM) and the quick-add
+ * prompts (MainViewModel.GuideVM). InitValues loads the stored values; Save applies and stores them and closes the page, Back closes
  * it without storing anything.
  */
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using IWshRuntimeLibrary;
 using Microsoft.Win32;
 using Pelrovel.Business.Util;
 using Pelrovel.im.Utility;
@@ -28,8 +24,6 @@ namespace Pelrovel.im.View
     /// </summary>
     public partial class SettingView : PelrovelUserControl
     {
-        private const string PelrovelExe = "Pelrovel.im.exe";
-        private const string StartupShortcut = "Pelrovel.im.lnk";
         private static readonly string[] Languages = { "en-US" };
 
         internal MainWindow _ownerWindow;
@@ -67,7 +61,6 @@ namespace Pelrovel.im.View
                 _reviewTime = FillTimes(reviewTimeCmb, vm.ReminderSchedulerVM.DailyReviewSchedul);
             }
             newGuideTb.Clear();
-            startOnLoginCb.IsChecked = System.IO.File.Exists(StartupShortcutPath);
         }
 
         /// <summary>
@@ -108,11 +101,6 @@ namespace Pelrovel.im.View
             }
         }
 
-        private static string StartupShortcutPath
-        {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), StartupShortcut); }
-        }
-
         private void saveBtn_Click(object sender, RoutedEventArgs e)
         {
             var vm = DataContext as MainViewModel;
@@ -148,7 +136,6 @@ namespace Pelrovel.im.View
             ApplyTime(reviewTimeCmb, _reviewTime, vm.ReminderSchedulerVM.DailyReviewSchedul);
             vm.ReminderSchedulerVM.Save();
             vm.GuideVM.Save();
-            SetStartOnLogin(startOnLoginCb.IsChecked == true);
 
             vm.IsSetting = false;
         }
@@ -226,37 +213,6 @@ namespace Pelrovel.im.View
             if (vm != null && dialog.ShowDialog() == true)
             {
                 vm.GuideVM.ExportCommand.Execute(dialog.FileName);
-            }
-        }
-
-        /// <summary>
-        /// Writes or deletes the Startup-folder shortcut to Pelrovel.im.exe, as the first-start
-        /// PreSettingScheduleWindow does.
-        /// </summary>
-        private void SetStartOnLogin(bool value)
-        {
-            if (value == System.IO.File.Exists(StartupShortcutPath))
-            {
-                return;
-            }
-            string target = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), PelrovelExe);
-            try
-            {
-                if (value)
-                {
-                    var shell = new WshShell();
-                    var shortcut = shell.CreateShortcut(StartupShortcutPath) as IWshShortcut;
-                    shortcut.TargetPath = target;
-                    shortcut.Save();
-                }
-                else
-                {
-                    System.IO.File.Delete(StartupShortcutPath);
-                }
-            }
-            catch (Exception ex)
-            {
-                NLog.LogManager.GetCurrentClassLogger().Error("开机启动注册失败: " + target + " " + ex.Message);
             }
         }
     }
