@@ -393,6 +393,14 @@ namespace Pelrovel.Business
             {
                 guides.ForEach(each =>
                 {
+                    if (string.IsNullOrWhiteSpace(each.UUID))
+                    {
+                        each.Id = Guid.NewGuid();
+                        each.UUID = Guid.NewGuid().ToString();
+                        each.Pos = startIndex++;
+                        each.Created = each.Updated = DateUtils.Now();
+                        db.OpLog.AddObject(CreateNew(ItemType.guide, OpType.create, each.UUID));
+                    }
                     db.Guide.AddObject(each);
                 });
                 db.SaveChanges();

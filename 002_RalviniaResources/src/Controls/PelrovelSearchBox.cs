@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Ralvinia.Resources.Controls
 {
     /// <summary>
-    /// 搜索框：回车时以 [搜索文字, 搜索范围, 上次的搜索范围] 执行 SearchCommand；清除按钮和 ClearAndClose 清空搜索框
+    /// 搜索框：回车时以 [搜索文字, 搜索范围, 上次的搜索范围] 执行 SearchCommand；清除按钮和 ClearAndClose 清空搜索框，清除按钮再以搜索范围执行 ClearCommand
     /// </summary>
     [TemplatePart(Name = "PART_SearchText", Type = typeof(TextBox))]
     [TemplatePart(Name = "PART_ClearButton", Type = typeof(Button))]
@@ -24,6 +24,15 @@ namespace Ralvinia.Resources.Controls
             set { SetValue(SearchCommandProperty, value); }
         }
 
+        public static readonly DependencyProperty ClearCommandProperty =
+            DependencyProperty.Register("ClearCommand", typeof(ICommand), typeof(PelrovelSearchBox), new PropertyMetadata(null));
+
+        public ICommand ClearCommand
+        {
+            get { return (ICommand)GetValue(ClearCommandProperty); }
+            set { SetValue(ClearCommandProperty, value); }
+        }
+
         static PelrovelSearchBox()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(PelrovelSearchBox), new FrameworkPropertyMetadata(typeof(PelrovelSearchBox)));
@@ -39,7 +48,12 @@ namespace Ralvinia.Resources.Controls
 
             var btnClear = GetTemplateChild("PART_ClearButton") as Button;
             if (btnClear != null)
-                btnClear.Click += (s, e) => ClearAndClose();
+                btnClear.Click += (s, e) =>
+                {
+                    ClearAndClose();
+                    if (ClearCommand != null)
+                        ClearCommand.Execute(CurrentSearchMode);
+                };
         }
 
         /// <summary>

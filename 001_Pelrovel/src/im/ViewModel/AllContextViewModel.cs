@@ -41,6 +41,10 @@ namespace Pelrovel.im.ViewModel
 			}
 		}
 
+		public override void TagFilter(List<string> tags, bool showALL = false, bool showUnTag = false)
+		{
+		}
+
 		protected override PopupCommand GetGroupByCommand()
 		{
 			return base.GetGroupByCommand();

@@ -79,14 +79,14 @@ namespace Pelrovel.im.ViewModel
                     }
                     else
                     {
-                        if (each.TagList == null)
-                        {
-                            return false;
-                        }
-
                         if (tag == string.Empty && each.TagCount == 0)
                         {
                             return true;
+                        }
+
+                        if (each.TagList == null)
+                        {
+                            return false;
                         }
 
                         if (each.TagCount == 0)

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelrovel.im.Model;
@@ -10,6 +10,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
 using Pelrovel.DataAccess.Util;
 using Pelrovel.im.Messages;
 using System.Windows.Threading;
@@ -114,7 +115,7 @@ namespace Pelrovel.im.ViewModel
                         newTask.GroupBy = "box";
                         newTask.UpdatedAt = DateUtils.Now();
                         newTask.Status = Default.ACTIVE;
-                        newTask.Pos = PelrovelCache.AllProjects.Max(p => p.Pos) + 10000;
+                        newTask.Pos = PelrovelCache.AllProjects.Select(p => p.Pos).DefaultIfEmpty(0).Max() + 10000;
                         PelrovelCache.AddProject(newTask);
                         NavigationViewModel.AddProject(newTask);
                     }
@@ -493,6 +494,7 @@ namespace Pelrovel.im.ViewModel
 
             Messenger.Default.Register<NextBoxDropMessage>(this, m => new Action(() =>
             {
+                new NextBoxDropHandler { message = m }.Run();
             }).BeginInvoke(null, null));
 
 
@@ -669,11 +671,11 @@ namespace Pelrovel.im.ViewModel
 
             // Contact avatars are read from their files when the task rows are built, so the rows
             // are built again once the downloaded files are in place.
-            Messenger.Default.Register<RefreshContactAvatarMessage>(this, (m) =>
+            Messenger.Default.Register<RefreshContactAvatarMessage>(this, (m) => DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 if (OpenedView != null)
                     OpenedView.RefreshWithRemb();
-            });
+            }));
 
             Messenger.Default.Register<TaskChangedMessage>(this, (m) =>
             {

@@ -152,7 +152,7 @@ namespace Pelrovel.im.ViewModel
             {
                 String weekStart = MainViewModel.PelrovelCache.UserInfo.WeekStart;
                 DayOfWeek ds = DayOfWeek.Monday;
-                if (weekStart.Equals("Sunday")) 
+                if ("Sunday".Equals(weekStart)) 
                 {
                     ds = DayOfWeek.Sunday;
                 }
@@ -251,7 +251,7 @@ namespace Pelrovel.im.ViewModel
             {
                 String weekStart = MainViewModel.PelrovelCache.UserInfo.WeekStart;
                 DayOfWeek ds = DayOfWeek.Monday;
-                if (weekStart.Equals("Sunday"))
+                if ("Sunday".Equals(weekStart))
                 {
                     ds = DayOfWeek.Sunday;
                 }

@@ -934,9 +934,7 @@ namespace Pelrovel.im.ViewModel
             {
                 if (_gotoNextCommand == null)
                 {
-                    _gotoNextCommand = new RelayCommand(() =>
-                    {
-                    });
+                    _gotoNextCommand = new RelayCommand(NotifyOpenedViewChanged);
                 }
                 return _gotoNextCommand;
             }

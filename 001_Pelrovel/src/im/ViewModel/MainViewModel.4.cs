@@ -414,7 +414,8 @@ namespace Pelrovel.im.ViewModel
             _clearSearchContentCommand = new RelayCommand<string>(
                 para =>
                 {
-                    Messenger.Default.Send<ClearSearchBoxMessage>(new ClearSearchBoxMessage { SearchMode = para.ToString() });
+                    if (OpenedView is SearchViewModel)
+                        Messenger.Default.Send<ClearSearchBoxMessage>(new ClearSearchBoxMessage { SearchMode = para.ToString() });
                 });
         }
 

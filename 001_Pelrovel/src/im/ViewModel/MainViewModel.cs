@@ -136,7 +136,8 @@ namespace Pelrovel.im.ViewModel
                                                         if (box == BoxTypes.ProjectDetail)
                                                         {
                                                             newView = ProjectViewModel.CreateInstance(task, true);
-                                                            newView.Parent = OpenedView;
+                                                            if (newView != OpenedView)
+                                                                newView.Parent = OpenedView;
                                                         }
                                                         else
                                                             if (box == BoxTypes.InboxProcess)

@@ -44,7 +44,7 @@ namespace Pelrovel.im.ViewModel
         {
             Messenger.Default.Register<TaskEditDialogMessage>(this, (m) =>
             {
-                if (m.param == "save")
+                if (m.param == "save" && ViewModelLocator.MainStatic.OpenedView == this)
                 {
                     RefreshView();
                 }

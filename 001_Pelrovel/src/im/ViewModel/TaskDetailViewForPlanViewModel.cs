@@ -32,6 +32,7 @@ namespace Pelrovel.im.ViewModel
         {
 
             _parentViewModel = parentViewModel;
+            GotoParentViewCommand = parentViewModel.GoToParentCommand;
             InitMessages();
 
             _isAutoComplete = true;

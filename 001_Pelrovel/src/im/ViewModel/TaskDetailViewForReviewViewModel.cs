@@ -49,6 +49,7 @@ namespace Pelrovel.im.ViewModel
         public TaskDetailViewForReviewViewModel(DailyReviewViewModel parentViewModel, Task currTask)
         {
             this._parentViewModel = parentViewModel;
+            this.GotoParentViewCommand = parentViewModel.GoToPreviousTaskCommand;
             // 注册消息监听
             this.InitMessages();
             this._isAutoComplete = true;
@@ -1106,7 +1107,7 @@ namespace Pelrovel.im.ViewModel
         /// </summary>
         private void GoToInboxView()
         {
-            if (this.GotoParentViewCommand != null)
+            if (this.GotoParentViewCommand != null && this._parentViewModel.OpenedView == this)
             {
                 this.GotoParentViewCommand.Execute(null);
             }
