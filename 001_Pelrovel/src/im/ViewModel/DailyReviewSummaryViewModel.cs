@@ -362,7 +362,7 @@ namespace Pelrovel.im.ViewModel
             get
             {
                 return new RelayCommand<List<string>>(
-                    (param) => { this.SaveSummary(param); this.IsChanged = false; },
+                    (param) => { this.SaveSummary(param); this.Notes = param[0]; this.IsChanged = false; },
                     null);
             }
         }

@@ -403,7 +403,7 @@ namespace Pelrovel.im.ViewModel
 
         private void MoveToTargetTask(bool isNext)
         {
-            if (_oriTasks.IndexOf(_currentTask) == 0 && !isNext)
+            if (_oriTasks.IndexOf(_currentTask) <= 0 && !isNext)
             {
                 return;
             }

@@ -476,7 +476,6 @@ namespace Pelrovel.im.ViewModel
             {
                 if (m.param == "transh")
                 {
-                    MainViewModel.PelrovelCache.TrashedTask(this.CurrentTask);
                     this.GoToNext();
                 }
                 else if(m.param == "goto")
@@ -1058,6 +1057,7 @@ namespace Pelrovel.im.ViewModel
             GetCommentListByTask();
             ContactVisible = System.Windows.Visibility.Collapsed;
             RaisePropertyChanged(() => this.ForwardContactorName);
+            RaisePropertyChanged(() => this.CurrTagList);
         }
 
         /// <summary>

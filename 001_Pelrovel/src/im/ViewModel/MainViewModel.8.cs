@@ -144,9 +144,9 @@ namespace Pelrovel.im.ViewModel
                     }
                 }
 
+                this.OpenedView.CompleteTask(task);
                 // load count
                 ResetCount();
-                this.OpenedView.CompleteTask(task);
             }
             else
             {

@@ -222,6 +222,7 @@ namespace Pelrovel.im.ViewModel
             OpenedView = view;
             OpenedView.RefreshView();
             ReloadGroups();
+            ReloadTags();
             RaisePropertyChanged(() => IsBackable);
         }
 

@@ -1035,7 +1035,7 @@ namespace Pelrovel.im.ViewModel
 
         private void GoToInboxView(bool isGoTo)
         {
-            if (Parent != null && Parent.Parent != null && !isGoTo)
+            if (Parent != null && Parent.Parent != null && !isGoTo && ViewModelLocator.MainStatic.OpenedView == this)
             {
                 Messenger.Default.Send<GoBackToParentMessage>(new GoBackToParentMessage());
 

@@ -3,7 +3,7 @@
  * cached guides. The add, remove, import and export commands change only that collection and never
  * touch storage. The cached list is also kept in _origGuides as a baseline, and Save compares
  * Guides against it to decide which entries to create, update or delete through Service. Refresh
- * re-reads that baseline from the cache. The fifty-entry and fifty-character limits live in
+ * re-reads that baseline from the cache and rebuilds Guides from it. The fifty-entry and fifty-character limits live in
  * AddCommand, which the import path reuses.
  */
 using System;
@@ -167,11 +167,14 @@ namespace Pelrovel.im.Application.ViewModel.Setting
         }
 
         /// <summary>
-        /// Re-reads only the baseline; Guides keeps its current edits.
+        /// Re-reads the baseline and rebuilds Guides from it, so prompts that arrived by sync are
+        /// listed; unsaved edits are dropped.
         /// </summary>
         public void Refresh()
         {
             _origGuides = MainViewModel.PelrovelCache.AllGuides;
+            Guides.Clear();
+            _origGuides.ForEach(Guides.Add);
         }      
 
         public GuideViewModel()
