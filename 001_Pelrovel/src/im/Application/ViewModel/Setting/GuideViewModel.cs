@@ -3,8 +3,8 @@
  * cached guides. The add, remove, import and export commands change only that collection and never
  * touch storage. The cached list is also kept in _origGuides as a baseline, and Save compares
  * Guides against it to decide which entries to create, update or delete through Service. Refresh
- * re-reads that baseline from the cache and rebuilds Guides from it. The fifty-entry and fifty-character limits live in
- * AddCommand, which the import path reuses.
+ * re-reads that baseline from the cache and rebuilds Guides from it. The fifty-entry and
+ * fifty-character limits live in AddCommand, which the import path reuses.
  */
 using System;
 using System.Collections.Generic;
