@@ -403,11 +403,11 @@ namespace Pelrovel.im.ViewModel
 
         private void MoveToTargetTask(bool isNext)
         {
-            if (_oriTasks.IndexOf(_currentTask) <= 0 && !isNext)
+            int idx = _oriTasks.IndexOf(_currentTask) + (isNext ? 1 : OpenedView is DailyReviewSummaryViewModel ? 0 : -1);
+            if (idx < 0)
             {
                 return;
             }
-            int idx = _oriTasks.IndexOf(_currentTask) + (isNext ? 1 : -1);
             if (idx < _oriTasks.Count)
             {
                 _currentTask = _oriTasks[idx];

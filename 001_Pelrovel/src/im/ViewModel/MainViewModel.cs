@@ -242,6 +242,7 @@ namespace Pelrovel.im.ViewModel
             OpenedView = view;
             OpenedView.RefreshView();
             ReloadGroups();
+            ReloadTags();
             RaisePropertyChanged(() => IsBackable);
         }
 
@@ -261,6 +262,7 @@ namespace Pelrovel.im.ViewModel
             OpenedView = view;
             OpenedView.RefreshView();
             ReloadGroups();
+            ReloadTags();
             RaisePropertyChanged(() => IsBackable);
         }
 
