@@ -191,8 +191,10 @@ namespace Pelrovel.Business
             bool hasError = false;
             try
             {
-                var response = (HttpWebResponse)request.GetResponse();
-                return HandleHttpWebResponse(response);
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    return HandleHttpWebResponse(response);
+                }
             }
             catch (WebException we)
             {
@@ -255,7 +257,14 @@ namespace Pelrovel.Business
             r.Status = (int)httpWebResponse.StatusCode;
             logger.Error("Status: {0}; Body: {1}", r.Status, r.Body);
 
-            var re = JsonConvert.DeserializeObject<Model.ResponseResult>(r.Body);
+            Model.ResponseResult re = null;
+            try
+            {
+                re = JsonConvert.DeserializeObject<Model.ResponseResult>(r.Body);
+            }
+            catch (JsonException)
+            {
+            }
             RegistryOp.UpdateRegister_Sync(DateUtils.Now(), false, re != null ? re.code : r.Status.ToString());
             
             return r;
@@ -297,7 +306,8 @@ namespace Pelrovel.Business
                             memoryStream.Write(buffer, 0, bytesRead);
                         }
 
-                        Image.FromStream(memoryStream);
+                        memoryStream.Position = 0;
+                        Image.FromStream(memoryStream).Dispose();
 
                         var u = memoryStream.ToArray();
 
