@@ -81,6 +81,7 @@ namespace Pelrovel.Business.Model
                 from_task = p.FromTask,
                 repeat_no = p.RepeatNo,
                 active_notice = p.ActiveNotice,
+                created = p.CreateAt,
                 deleted = p.DeletedAt,
                 updated = p.UpdatedAt,
                 archived = p.ArchivedAt,
@@ -111,6 +112,7 @@ namespace Pelrovel.Business.Model
             p.FromTask = this.from_task;
             p.RepeatNo = this.repeat_no;
             p.ActiveNotice = this.active_notice;
+            p.CreateAt = this.created;
             p.DeletedAt = this.deleted;
             p.UpdatedAt = this.updated;
             p.ArchivedAt = this.archived;
