@@ -14,9 +14,10 @@ namespace Pelrovel.Business
         {
             using (RalviniaEntity db = CreateDb())
             {
+                string projectType = DataType.project.ToString();
                 var loadQuery = from p in db.Task
                                 where
-                                    (p.DataType == DataType.project.ToString() && p.DeletedAt == 0 && p.ArchivedAt == 0)
+                                    (p.DataType == projectType && p.DeletedAt == 0 && p.ArchivedAt == 0)
                                 orderby p.Pos
                                 select p;
 
