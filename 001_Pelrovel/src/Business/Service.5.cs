@@ -207,6 +207,10 @@ namespace Pelrovel.Business
             using (var db = CreateDb())
             {
                 var box = LoadPelrovelNowBox(db);
+                if (box == null)
+                {
+                    return;
+                }
                 box.NowIndex = string.Join(",", nuuids);
                 db.SaveChanges();
                 OpLogBox(box.UUID, OpType.update);
@@ -589,7 +593,7 @@ namespace Pelrovel.Business
                         item.Trashed = DateUtils.Now();
                         item.Completed = 0;
                         db.ObjectStateManager.ChangeObjectState(item, EntityState.Modified);
-                        OpLogProject(item.UUID, OpType.trash);
+                        OpLogGoal(item.UUID, OpType.trash);
                     });
                     db.SaveChanges();
                 }
@@ -621,7 +625,7 @@ namespace Pelrovel.Business
                     item.Trashed = 0;
                     db.ObjectStateManager.ChangeObjectState(item, EntityState.Modified);
                     db.SaveChanges();
-                    OpLogProject(uuid, OpType.untrash);
+                    OpLogGoal(uuid, OpType.untrash);
                 }
             }
         }
