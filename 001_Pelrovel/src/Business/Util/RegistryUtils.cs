@@ -144,8 +144,10 @@ namespace Pelrovel.Business.Util
             systemInfo = systemInfo + "\tSystem Name：" + regKey1.GetValue("ProductName");
             string str = systemInfo;
             systemInfo = str + "\tSystem Version：" + regKey1.GetValue("CurrentVersion") + "   " + regKey1.GetValue("CurrentBuildNumber");
+            regKey1.Close();
             RegistryKey regKey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP");
             string[] subKeyNames = regKey2.GetSubKeyNames();
+            regKey2.Close();
             // When NDP has no subkeys, the fixed message in the else branch is appended instead of
             // a framework name.
             if (subKeyNames.Length > 0)
@@ -183,6 +185,7 @@ namespace Pelrovel.Business.Util
             // Example result: Pelrovel.im/(1.2.3) (Windows; 6.1; 64; en-US; (GMT +8:0) offset
             // 28800).
             OSInfor = String.Format("Pelrovel.im/({0}) ({1}; {2}; {3}; {4}; {5})", versionStr, "Windows", regKey.GetValue("CurrentVersion"), GetOSBit().ToString(), Thread.CurrentThread.CurrentCulture.Name, timeOffset);
+            regKey.Close();
             return OSInfor;
         }
 
@@ -198,12 +201,18 @@ namespace Pelrovel.Business.Util
                 ConnectionOptions oConn = new ConnectionOptions();
                 ManagementScope scope = new ManagementScope("\\\\localhost", oConn);
                 ObjectQuery query = new ObjectQuery("select AddressWidth from Win32_Processor");
-                var searcher = new ManagementObjectSearcher(scope, query);
-                // With several processors each pass overwrites addrWidth, so the width of the last
-                // processor returned wins.
-                foreach (ManagementObject managementObject in searcher.Get())
+                using (var searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
-                    addrWidth = managementObject["AddressWidth"].ToString();
+                    // With several processors each pass overwrites addrWidth, so the width of the last
+                    // processor returned wins.
+                    foreach (ManagementObject managementObject in results)
+                    {
+                        using (managementObject)
+                        {
+                            addrWidth = managementObject["AddressWidth"].ToString();
+                        }
+                    }
                 }
                 // If the query returned no rows, addrWidth is still empty, so int.Parse throws and
                 // control reaches the catch below.
@@ -308,6 +317,10 @@ namespace Pelrovel.Business.Util
                     catch
                     {
                         return "";
+                    }
+                    finally
+                    {
+                        regkey.Close();
                     }
                 }
                 return "";
