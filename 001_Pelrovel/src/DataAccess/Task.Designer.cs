@@ -228,7 +228,10 @@ namespace Pelrovel.DataAccess
                 if (_boxType != value)
                 {
                     _boxType = value;
-                    OnPropertyChanged("Active");
+                    OnPropertyChanged("BoxType");
+                    OnPropertyChanged("IsShowStartAt");
+                    OnPropertyChanged("IsShowEndAt");
+                    OnPropertyChanged("TimeForDetail");
                 }
             }
         }
@@ -658,7 +661,7 @@ namespace Pelrovel.DataAccess
 
         public bool IsTask
         {
-            get { return DataType == "Task"; }
+            get { return DataType == "task"; }
         }
 
         public Common.BoxTypes CurrBox { get; set; }
@@ -1373,7 +1376,7 @@ namespace Pelrovel.DataAccess
                 Attribute = Common.Attributes.plan.ToString();
                 if (this.EndAt > 0 && this.StartAt != 0)
                 {
-                    this.EndAt = Util.DateUtils.StartOfDayAfterTomorrowMills() + (this.EndAt - this.StartAt); 
+                    this.EndAt = Util.DateUtils.StartOfTomorrowMills() + (this.EndAt - this.StartAt); 
                 }
                 StartAt = Util.DateUtils.StartOfTomorrowMills();
             }
