@@ -107,9 +107,9 @@ namespace Pelrovel.DataAccess.Util
         {
             // The week here is always Monday-based, whatever week start the box methods are given.
             DateTime startOfWeek = StartOfWeek(StartOfToday(), DayOfWeek.Monday);
-            DateTime endOfWeek = EndOfWeek(StartOfToday(), DayOfWeek.Monday);
+            DateTime endOfWeek = EndOfWeek(StartOfToday(), DayOfWeek.Monday).AddDays(1);
             return dt.CompareTo(startOfWeek) >= 0
-                 && dt.CompareTo(endOfWeek) <= 0;
+                 && dt.CompareTo(endOfWeek) < 0;
         }
 
         public static bool AtSameYear(DateTime dt)
