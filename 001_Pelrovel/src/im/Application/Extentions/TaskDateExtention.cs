@@ -243,10 +243,10 @@ namespace Pelrovel.im.Application.Extentions
             }
 
             //今天结束
-            if (endAt < DateUtils.TotalMilliseconds(DateUtils.EndOfToday())
+            if (endAt <= DateUtils.TotalMilliseconds(DateUtils.EndOfToday())
                 && task.AllDay)
                 return App.Message("date_due_today");
-            if (endAt < DateUtils.TotalMilliseconds(DateUtils.EndOfToday())
+            if (endAt <= DateUtils.TotalMilliseconds(DateUtils.EndOfToday())
                 && !task.AllDay)
             {
                 if (!string.IsNullOrWhiteSpace(task.RepeatMode))
