@@ -120,9 +120,9 @@ namespace Pelrovel.im.Application.ViewModel.Setting
                     m_streamReader.Close();
                     if (str != null)
                     {
-                        // Only CRLF separates lines. A trailing CRLF yields an empty last element
-                        // that still counts toward the fifty-line limit.
-                        var strs = Regex.Split(str, "\r\n");
+                        // Only CRLF separates lines. One trailing CRLF is dropped first, so it adds
+                        // no empty last element to count toward the fifty-line limit.
+                        var strs = Regex.Split(str.EndsWith("\r\n") ? str.Substring(0, str.Length - 2) : str, "\r\n");
                         // Validation happens before Guides.Clear, so a rejected file leaves the
                         // current list intact.
                         if (strs.Count() > 50 || strs.Where(p => p.Length > 50).Count() > 0)
