@@ -207,9 +207,9 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
 
 
 
-            // The count check uses the unshifted day value; a list too short for it sets the time
+            // The count check uses the shifted slot; a list too short for it sets the time
             // to zero.
-            if (plantime.Count >= nowindex + 1)
+            if (plantime.Count >= (nowindex == 0 ? 7 : nowindex))
             {
 
                 TimeSpan newtime = new TimeSpan();
@@ -243,7 +243,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
             // Recomputed because the planning branch shifted nowindex.
             nowindex = Convert.ToInt32((int)(DateTime.Now.DayOfWeek));
 
-            if (reviewtime.Count >= nowindex + 1)
+            if (reviewtime.Count >= (nowindex == 0 ? 7 : nowindex))
             {
 
                 TimeSpan newtime = new TimeSpan();
@@ -479,6 +479,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
                             if(cachedtask ==null) return;
                         }
 
+                        cachedtask.TrashedAt = task.TrashedAt;
                         AllLivedTasks.Remove(cachedtask);
                         AllTrashedTasks.Add(cachedtask);
                     }
@@ -494,6 +495,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
 			task.TrashedAt = 0;
             Service.UnTrashTask(task.Id);
             var cachedtask = AllTrashedTasks.FirstOrDefault(t => t.UUID == task.UUID && t.RepeatNo == task.RepeatNo);
+            if (cachedtask == null) return;
 			AllLivedTasks.Add(cachedtask);
             AllTrashedTasks.Remove(cachedtask);
 		}
