@@ -84,8 +84,8 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
                 return Append(subtasks);
             }
 
-            if (from < to && from != to - 1)
-                to = to - 1;
+            if (from < to)
+                to = to + 1;
             SubTask prev = subtasks[to - 1];
             SubTask next = subtasks[to];
             long diff = next.Pos - prev.Pos;
