@@ -14,10 +14,21 @@ namespace Pelrovel.im.Behavior
         public DoubleAnimation Animation { get; set; }
         public TimeSpan Tick { get; set; }
 
+        private System.Collections.Specialized.INotifyCollectionChanged subscribedItems;
+        private System.Collections.Specialized.NotifyCollectionChangedEventHandler collectionChangedHandler;
+
         protected override void OnAttached()
         {
             base.OnAttached();
             this.AssociatedObject.Loaded += new RoutedEventHandler(AssociatedObject_Loaded);
+        }
+
+        protected override void OnDetaching()
+        {
+            if (subscribedItems != null)
+                subscribedItems.CollectionChanged -= collectionChangedHandler;
+            subscribedItems = null;
+            base.OnDetaching();
         }
 
         void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
@@ -48,11 +59,14 @@ namespace Pelrovel.im.Behavior
         private IEnumerable<ListBoxItem> ItemsSource ()
         {
             var items = AssociatedObject.ItemsSource;
+            if (subscribedItems != null)
+                subscribedItems.CollectionChanged -= collectionChangedHandler;
+            subscribedItems = null;
  
             if (items is System.Collections.Specialized.INotifyCollectionChanged) {
                 var observableItems = items as System.Collections.Specialized.INotifyCollectionChanged;
  
-                observableItems.CollectionChanged += (s, cce) => {
+                collectionChangedHandler = (s, cce) => {
                     if (cce.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add) {
                         var listBoxItem = this.AssociatedObject.ItemContainerGenerator.ContainerFromItem (cce.NewItems [0]) as ListBoxItem;
  
@@ -60,6 +74,8 @@ namespace Pelrovel.im.Behavior
                             listBoxItem.BeginAnimation (ListBoxItem.OpacityProperty, Animation);
                     }
                 };
+                observableItems.CollectionChanged += collectionChangedHandler;
+                subscribedItems = observableItems;
             }
             var listItems = new ListBoxItem[AssociatedObject.Items.Count];
             for (int i = 0; i < listItems.Length; i++) {
