@@ -61,6 +61,7 @@ namespace Pelrovel.im
         private DailyReviewHistoryReminderView _checkHistoryReviewView;
         private Pelrovel.DataAccess.Task project;
         private BackgroundWorker _closingWorker;
+        private bool _closingSyncDone;
         private DateTime _triggerTime;
 
             static IntPtr HWND_TOPMOST = new IntPtr(-1);
@@ -236,6 +237,7 @@ namespace Pelrovel.im
 
         private void _closingWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            _closingSyncDone = true;
             System.Windows.Application.Current.Shutdown();
         }
 
@@ -737,7 +739,7 @@ namespace Pelrovel.im
 
         protected override void OnClosed(EventArgs e)
         {
-
+            base.OnClosed(e);
         }
 
         public static void LoadLanguageResouse(string Culture)
@@ -1124,7 +1126,7 @@ namespace Pelrovel.im
         private void taskBarIconMenuClose_Click(object sender, RoutedEventArgs e)
         {
             this.Hide();
-            if (!_closingWorker.IsBusy)
+            if (!_closingWorker.IsBusy && !_closingSyncDone)
             {
                 _closingWorker.RunWorkerAsync();
             }
