@@ -87,7 +87,8 @@ namespace Pelrovel.im.Presentation.View
             catch (Exception ex)
             {
                 var logger = NLog.LogManager.GetCurrentClassLogger();
-                logger.Error("预设置保存失败。");
+                logger.Error("预设置保存失败。" + ex);
+                global::Pelrovel.im.View.Alert.Show(global::Pelrovel.im.View.AlertType.Error, App.Message("solution_E082"));
             }
             finally
             {                
