@@ -80,6 +80,7 @@ namespace Pelrovel.im.Presentation.View.Review
 
         protected override void OnClosed(EventArgs e)
         {
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<CloseReviewViewMessage>(this);
             base.OnClosed(e);
         }
 
