@@ -1,7 +1,8 @@
 /*
  * This ObservableCollection raises its change notifications on the SynchronizationContext captured
- * when it was built. Changes made on other threads are reported on that context's thread. Each
- * notification is posted, not sent, so listeners run later.
+ * when it was built. Changes made on other threads are reported on that context's thread. Collection
+ * change notifications are sent, not posted, so listeners run before the change returns; property
+ * notifications are posted, so listeners run later.
  */
 using System.Collections.Generic;
 using System.Threading;
@@ -29,9 +30,12 @@ namespace Pelrovel.im.Utility
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Post returns at once, and the base raise runs afterwards on the captured context
-            // with the same event args.
-            _synchronizationContext.Post(RaiseCollectionChanged, e);
+            // On the captured context the base raise runs at once; from other threads Send waits
+            // until the base raise has run on the captured context with the same event args.
+            if (SynchronizationContext.Current == _synchronizationContext)
+                RaiseCollectionChanged(e);
+            else
+                _synchronizationContext.Send(RaiseCollectionChanged, e);
         }
 
         private void RaiseCollectionChanged(object param)
