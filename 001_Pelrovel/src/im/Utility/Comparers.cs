@@ -157,7 +157,12 @@ namespace Pelrovel.im.Utility
             {
                 return ret;
             }
-            if (xTask.GetNUUID().CompareTo(yTask.GetNUUID()) >= 0)
+            int uuidRet = xTask.GetNUUID().CompareTo(yTask.GetNUUID());
+            if (uuidRet == 0)
+            {
+                return 0;
+            }
+            if (uuidRet > 0)
             {
                 return 1;
             }
@@ -251,7 +256,12 @@ namespace Pelrovel.im.Utility
             {
                 return ret;
             }
-            if (xTask.GetNUUID().CompareTo(yTask.GetNUUID()) >= 0)
+            int uuidRet = xTask.GetNUUID().CompareTo(yTask.GetNUUID());
+            if (uuidRet == 0)
+            {
+                return 0;
+            }
+            if (uuidRet > 0)
             {
                 return 1;
             }
@@ -306,7 +316,12 @@ namespace Pelrovel.im.Utility
             {
                 return ret;
             }
-            if (xTask.GetNUUID().CompareTo(yTask.GetNUUID()) >= 0)
+            int uuidRet = xTask.GetNUUID().CompareTo(yTask.GetNUUID());
+            if (uuidRet == 0)
+            {
+                return 0;
+            }
+            if (uuidRet > 0)
             {
                 return 1;
             }
@@ -364,11 +379,11 @@ namespace Pelrovel.im.Utility
                 }
                 return 0;
             }
-            else if (xTask.Pos == -1L)
+            else if (yTask.Pos != -1L)
             {
                 return 1;
             }
-            else if (yTask.Pos == -1L)
+            else if (xTask.Pos != -1L)
             {
                 return -1;
             }
@@ -421,11 +436,11 @@ namespace Pelrovel.im.Utility
                 }
                 return 0;
             }
-            else if (xGoal.Pos == -1L)
+            else if (yGoal.Pos != -1L)
             {
                 return 1;
             }
-            else if (yGoal.Pos == -1L)
+            else if (xGoal.Pos != -1L)
             {
                 return -1;
             }
@@ -478,11 +493,11 @@ namespace Pelrovel.im.Utility
                 }
                 return 0;
             }
-            else if (xV.Pos == -1L)
+            else if (yV.Pos != -1L)
             {
                 return 1;
             }
-            else if (yV.Pos == -1L)
+            else if (xV.Pos != -1L)
             {
                 return -1;
             }
@@ -732,11 +747,11 @@ namespace Pelrovel.im.Utility
                }
                    return 0;
             }
-            else if (x.Pos==-1L)
+            else if (y.Pos!=-1L)
             {
                 return 1;
             }
-            else if (y.Pos==-1L)
+            else if (x.Pos!=-1L)
             {
                 return -1;
             }
