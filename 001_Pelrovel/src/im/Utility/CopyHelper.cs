@@ -46,7 +46,7 @@ namespace Pelrovel.im.Utility
                     {
                         PropertyInfo property = member as PropertyInfo;
                         MethodInfo setMethod = property.GetSetMethod();
-                        if (setMethod != null)
+                        if (setMethod != null && property.GetIndexParameters().Length == 0)
                         {
                             object value = property.GetValue(obj, null);
 
