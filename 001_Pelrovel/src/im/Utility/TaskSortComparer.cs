@@ -153,7 +153,7 @@ namespace Pelrovel.im.Utility
             }
             if (pelrovelNowBox == null)
             {
-                return 0;
+                return TaskPriorityComparer.GetInstance().Compare(x, y);
             }
             if (!string.IsNullOrWhiteSpace(pelrovelNowBox.NowIndex))
             {
@@ -170,6 +170,10 @@ namespace Pelrovel.im.Utility
                     {
                         x_index = nowIndexList.IndexOf(sx);
                         y_index = nowIndexList.IndexOf(sy);
+                        if (x_index == y_index)
+                        {
+                            return 0;
+                        }
                         if (x_index >= y_index)
                         {
                             return 1;
@@ -398,13 +402,17 @@ namespace Pelrovel.im.Utility
                 {
                     result = 0;
                 }
-                if (context1 == null)
+                else if (context1 == null)
                 {
                     return 1;
                 }
-                if (context2 == null)
+                else if (context2 == null)
                 {
                     return -1;
+                }
+                else
+                {
+                    result = Math.Sign(SortUtils.compareLong(context1.Pos, context2.Pos, false));
                 }
                 //结果相等 按优先级降排
                 if (result == 0)
