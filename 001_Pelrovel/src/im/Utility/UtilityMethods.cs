@@ -36,7 +36,7 @@ namespace Pelrovel.im.Utility
                         break;
 
                     default:
-                        sb.Add((Keys)Enum.Parse(typeof(Keys), key));
+                        sb.Add((Keys)Enum.Parse(typeof(Keys), key, true));
                         break;
                 }
             }
