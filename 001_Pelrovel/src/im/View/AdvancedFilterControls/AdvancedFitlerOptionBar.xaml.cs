@@ -348,18 +348,18 @@ namespace Pelrovel.im.View.AdvancedFilterControls
                 {
                     this.MultiOptionList = new List<MultiOption>()
                     {
-                        new MultiOption(){ IsChecked=isChecked(App.Message("Advanced_Status_Completed")),Name=App.Message("Advanced_Status_Completed"),CheckedCommand=this.CheckedOptionCommand},
-                        new MultiOption(){IsChecked=isChecked(App.Message("Advanced_Status_Uncompleted")),Name=App.Message("Advanced_Status_Uncompleted"),CheckedCommand=this.CheckedOptionCommand}
+                        new MultiOption(){ IsChecked=isChecked("completed"),Name=App.Message("Advanced_Status_Completed"),CheckedCommand=this.CheckedOptionCommand},
+                        new MultiOption(){IsChecked=isChecked("uncompleted"),Name=App.Message("Advanced_Status_Uncompleted"),CheckedCommand=this.CheckedOptionCommand}
                     };
                 }
                 else if (data.Option == "priority")
                 {
                     this.MultiOptionList = new List<MultiOption>()
                     {
-                        new MultiOption(){IsChecked=isChecked(App.Message("Advanced_Priority_None")),Name=App.Message("Advanced_Priority_None"),CheckedCommand=this.CheckedOptionCommand},
-                        new MultiOption(){IsChecked=isChecked(App.Message("Advanced_Priority_Low")),Name=App.Message("Advanced_Priority_Low"),CheckedCommand=this.CheckedOptionCommand},
-                        new MultiOption(){IsChecked=isChecked(App.Message("Advanced_Priority_Medium")),Name=App.Message("Advanced_Priority_Medium"),CheckedCommand=this.CheckedOptionCommand},
-                        new MultiOption(){IsChecked=isChecked(App.Message("Advanced_Priority_High")),Name=App.Message("Advanced_Priority_High"),CheckedCommand=this.CheckedOptionCommand}
+                        new MultiOption(){IsChecked=isChecked("none"),Name=App.Message("Advanced_Priority_None"),CheckedCommand=this.CheckedOptionCommand},
+                        new MultiOption(){IsChecked=isChecked("low"),Name=App.Message("Advanced_Priority_Low"),CheckedCommand=this.CheckedOptionCommand},
+                        new MultiOption(){IsChecked=isChecked("medium"),Name=App.Message("Advanced_Priority_Medium"),CheckedCommand=this.CheckedOptionCommand},
+                        new MultiOption(){IsChecked=isChecked("high"),Name=App.Message("Advanced_Priority_High"),CheckedCommand=this.CheckedOptionCommand}
                     };
                 }
                 else if (data.Option == "context")
