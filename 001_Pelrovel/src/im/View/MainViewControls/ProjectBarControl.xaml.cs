@@ -323,6 +323,7 @@ namespace Pelrovel.im.View.MainViewControls
             {
                 var projectBarControl = sender as ProjectBarControl;
                 projectBarControl.noteTb.Visibility = Visibility.Collapsed;
+                projectBarControl.NoteImg.Visibility = string.IsNullOrEmpty(projectBarControl.Note) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
         #endregion
