@@ -22,9 +22,10 @@ namespace Pelrovel.im.View.MainViewControls
 
         private void dateTime_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key < Key.D0 || e.Key > Key.D9)
+            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9))
             {
-                if (e.Key != Key.Back)
+                if (e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Tab &&
+                    e.Key != Key.Left && e.Key != Key.Right && e.Key != Key.Up && e.Key != Key.Down)
                 {
                     e.Handled = true;
                 }
