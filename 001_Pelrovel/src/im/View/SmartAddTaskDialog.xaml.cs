@@ -107,7 +107,7 @@ namespace Pelrovel.im.View
             string selectString = string.Empty;
             if (_isCreatingNewItem)
             {
-                selectString = _newItemName.Substring(1);
+                selectString = (_newItemName.Length > 0 && "#@&!^".IndexOf(_newItemName[0]) >= 0) ? _newItemName.Substring(1) : _newItemName;
             }
             else
             {
@@ -423,10 +423,11 @@ namespace Pelrovel.im.View
 
                 _isEnter = true;
 
-                int leftNumber = contentTb.Text.LastIndexOf(' ', contentTb.CaretIndex - 1);
+                int caretIndex = contentTb.CaretIndex;
+                int leftNumber = contentTb.Text.LastIndexOf(' ', caretIndex - 1);
 
-                contentTb.Text = contentTb.Text.Substring(0, leftNumber + 2) + selectString + " ";
-                contentTb.CaretIndex = contentTb.CaretIndex + contentTb.Text.Length;
+                contentTb.Text = contentTb.Text.Substring(0, leftNumber + 2) + selectString + " " + contentTb.Text.Substring(caretIndex);
+                contentTb.CaretIndex = leftNumber + 2 + selectString.Length + 1;
 
                 if (_popupType == PopupTypeEnum.Porject)
                 {
