@@ -30,7 +30,7 @@ namespace Pelrovel.im.ViewModel
             set {
                 if (_InExclude != value) {
                     _InExclude = value;
-                    OnPropertyChanged("IsInclude");
+                    OnPropertyChanged("InExclude");
                 }
             }
         }
