@@ -150,7 +150,15 @@ namespace Pelrovel.im.ViewModel
             if (!string.IsNullOrWhiteSpace(box.End)) {
                 AdvancedFilterOption deadlineOption = new AdvancedFilterOption();
                 deadlineOption.Option = "deadline";
-                deadlineOption.DateTimeOption = box.End;
+                if (box.End.Contains(':')) {
+                    string[] indexes = box.End.Split(new char[] { ':' });
+                    deadlineOption.DateTimeOption = "n:m";
+                    deadlineOption.StartIndex = indexes[0];
+                    deadlineOption.EndIndex = indexes[1];
+                }
+                else {
+                    deadlineOption.DateTimeOption = box.End;
+                }
                 Options.Add(deadlineOption);
             }
 
@@ -167,12 +175,13 @@ namespace Pelrovel.im.ViewModel
                     var uuids = box.Contexts.Split(new[] { ',' });
                     contextOption.Options = uuids.Select(uuid => {
                         if (uuid != "") {
-                            return allContext.FirstOrDefault(p => p.UUID == uuid).Name;
+                            var context = allContext.FirstOrDefault(p => p.UUID == uuid);
+                            return context != null ? context.Name : null;
                         }
                         else {
                             return App.Message("None");
                         }
-                    }).ToList();
+                    }).Where(name => name != null).ToList();
                 }
                 Options.Add(contextOption);
             }
@@ -189,12 +198,13 @@ namespace Pelrovel.im.ViewModel
                     var uuids = box.Projects.Split(new[] { ',' });
                     projectOption.Options = uuids.Select(uuid => {
                         if (uuid != "") {
-                            return allProject.FirstOrDefault(p => p.UUID == uuid).Title;
+                            var project = allProject.FirstOrDefault(p => p.UUID == uuid);
+                            return project != null ? project.Title : null;
                         }
                         else {
                             return App.Message("None");
                         }
-                    }).ToList();
+                    }).Where(title => title != null).ToList();
                 }
                 Options.Add(projectOption);
 
@@ -293,7 +303,7 @@ namespace Pelrovel.im.ViewModel
                         if (option.Options == null)
                             break;
                         var optionstatus = option.Options.ToArray();
-                        if (optionstatus.Length > 1) {
+                        if (optionstatus.Length != 1) {
                             box.Status = null;
                         }
                         else {
