@@ -256,7 +256,7 @@ namespace Pelrovel.im.ViewModel
                     AllTaskList.Add(new TaskGroupHeaderItem()
                     {
                         GroupHeaderName = kv.Key,
-                        GroupNumber = kv.Value.Count()
+                        GroupNumber = unTaglist.Count()
                     });
 
                     unTaglist.ForEach(t =>
@@ -283,7 +283,7 @@ namespace Pelrovel.im.ViewModel
                     AllTaskList.Add(new TaskGroupHeaderItem()
                                             {
                                                 GroupHeaderName = kv.Key,
-                                                GroupNumber = kv.Value.Count()
+                                                GroupNumber = results.Count()
 
                                             });
 
@@ -507,7 +507,10 @@ namespace Pelrovel.im.ViewModel
                 if (current.Count > 0)
                 {
                     current = current.OrderByDescending(t => t.CompletedAt).ToList();
-                    dic.Add(context.Name, current);
+                    if (dic.ContainsKey(context.Name))
+                        dic[context.Name] = dic[context.Name].Concat(current).OrderByDescending(t => t.CompletedAt).ToList();
+                    else
+                        dic.Add(context.Name, current);
                 }
             });
 
@@ -541,7 +544,10 @@ namespace Pelrovel.im.ViewModel
                 if (current.Count > 0)
                 {
                     current = current.OrderByDescending(t => t.CompletedAt).ToList();
-                    dic.Add(each.Title, current);
+                    if (dic.ContainsKey(each.Title))
+                        dic[each.Title] = dic[each.Title].Concat(current).OrderByDescending(t => t.CompletedAt).ToList();
+                    else
+                        dic.Add(each.Title, current);
                 }
 
             });
@@ -694,6 +700,8 @@ namespace Pelrovel.im.ViewModel
 
                 if(_groupGoalDic != null && 
                    _groupGoalDic.ContainsKey(groupName) &&
+                   !groupName.Equals(App.Message("GroupTitleNoContext")) &&
+                   !groupName.Equals(App.Message("GroupTitleNoProject")) &&
                    _groupGoalDic[groupName] != null &&
                    _groupGoalDic[groupName].Count > 0)
                 {
