@@ -63,7 +63,7 @@ namespace Pelrovel.im.ViewModel
             set
             {
                 _currentProject = value;
-                RaisePropertyChanged("CurrentTask");
+                RaisePropertyChanged("CurrentProject");
             }
         }
 
@@ -185,7 +185,7 @@ namespace Pelrovel.im.ViewModel
                                     }
                                     else
                                     {
-                                        t.Title += string.Format(" {0}", keyWord);
+                                        t.Title = string.IsNullOrEmpty(t.Title) ? keyWord : t.Title + string.Format(" {0}", keyWord);
                                     }
 
                                 }
