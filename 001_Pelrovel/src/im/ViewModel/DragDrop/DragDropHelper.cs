@@ -183,7 +183,10 @@ namespace Pelrovel.im.ViewModel.DragDrop {
                 }
             } else {
                 isDragMultiItems = true;
+                initialMousePosition = e.GetPosition(topWindow);
+                sourceItemContainer = sourceItemsControl.ContainerFromElement(e.OriginalSource as DependencyObject) as FrameworkElement;
                 draggedDataes = new List<object>();
+                if (sourceItemContainer == null) return;
                 foreach (var item in sourceListBox.SelectedItems) {
                     if (item is Task && DragableTask(item as Task)) {
                         draggedDataes.Add(item);
@@ -272,6 +275,7 @@ namespace Pelrovel.im.ViewModel.DragDrop {
                 topWindow.DragLeave -= TopWindow_DragLeave;
                 canInitializeDrag = false;
                 isDragMultiItems = false;
+                isDragTaskOfPelrovelNow = false;
                 draggedData = null;
                 draggedDataes = null;
             }
@@ -513,8 +517,8 @@ namespace Pelrovel.im.ViewModel.DragDrop {
                         && box != BoxTypes.Trash) {
                         taskList.RemoveAll(delegate(Task t) { return !string.IsNullOrWhiteSpace(t.RepeatMode); });
                     }
-                    if (taskList.Count == 0) return;
                     naviVM.IsDragging = false;
+                    if (taskList.Count == 0) return;
 
                     // Tasks dropped on any box stop being completed and leave the Now list. The
                     // Now list is read, edited and saved once for each such task, so each save
