@@ -492,7 +492,7 @@ namespace Pelrovel.im.ViewModel
         {
             Dictionary<string, List<Task>> resDic = new Dictionary<string, List<Task>>();
             List<string> pelrovelNowNUUIDS = MainViewModel.PelrovelCache.PelrovelNowTaskNUUIDs;
-            List<Task> task_doitnow = tasks.Where(t => pelrovelNowNUUIDS.Contains(t.UUID)).ToList();
+            List<Task> task_doitnow = tasks.Where(t => pelrovelNowNUUIDS.Contains(t.GetNUUID())).ToList();
             if (task_doitnow.Count > 0)
             {
                 resDic.Add(_doitnow, task_doitnow);
@@ -504,7 +504,10 @@ namespace Pelrovel.im.ViewModel
                 List<Task> t = tasks.Where(t2 => t2.ContextId == context.UUID && task_doitnow.All(now => now.UUID != t2.UUID)).ToList();
                 if (t.Count > 0)
                 {
-                    resDic.Add(context.Name, t);
+                    if (resDic.ContainsKey(context.Name))
+                        resDic[context.Name].AddRange(t);
+                    else
+                        resDic.Add(context.Name, t);
                 }
             }
             List<Task> t_noContext = tasks.Where(t => string.IsNullOrWhiteSpace(t.ContextId) && task_doitnow.All(now => now.UUID != t.UUID)).ToList();
@@ -519,7 +522,7 @@ namespace Pelrovel.im.ViewModel
         {
             Dictionary<string, List<Task>> resDic = new Dictionary<string, List<Task>>();
             List<string> pelrovelNowNUUIDS = MainViewModel.PelrovelCache.PelrovelNowTaskNUUIDs;
-            List<Task> task_doitnow = tasks.Where(t => pelrovelNowNUUIDS.Contains(t.UUID)).ToList();
+            List<Task> task_doitnow = tasks.Where(t => pelrovelNowNUUIDS.Contains(t.GetNUUID())).ToList();
             if (task_doitnow.Count > 0)
             {
                 resDic.Add(_doitnow, task_doitnow);
@@ -531,7 +534,10 @@ namespace Pelrovel.im.ViewModel
                 List<Task> t = tasks.Where(t2 => t2.ProjectId == each.UUID && task_doitnow.All(now => now.UUID != t2.UUID)).ToList();
                 if (t.Count > 0)
                 {
-                    resDic.Add(each.Title, t);
+                    if (resDic.ContainsKey(each.Title))
+                        resDic[each.Title].AddRange(t);
+                    else
+                        resDic.Add(each.Title, t);
                 }
             }
             List<Task> t_noProject = tasks.Where(t => String.IsNullOrWhiteSpace(t.ProjectId) && task_doitnow.All(now => now.UUID != t.UUID)).ToList();
