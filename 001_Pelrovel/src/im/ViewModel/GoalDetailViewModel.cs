@@ -321,7 +321,7 @@ namespace Pelrovel.im.ViewModel
             set
             {
                 _currentGoal = value;
-                RaisePropertyChanged("_currentGoal");
+                RaisePropertyChanged("CurrentGoal");
             }
         }
 
