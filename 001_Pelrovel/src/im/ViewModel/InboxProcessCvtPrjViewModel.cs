@@ -92,7 +92,7 @@ namespace Pelrovel.im.ViewModel
             set
             {
                 _currentProject = value;
-                RaisePropertyChanged("CurrentTask");
+                RaisePropertyChanged("CurrentProject");
             }
         }
 
@@ -237,7 +237,7 @@ namespace Pelrovel.im.ViewModel
                         else
                         {
                             //其他部分为标题
-                            task.Title += string.Format(" {0}", value);
+                            task.Title = string.IsNullOrEmpty(task.Title) ? value : task.Title + string.Format(" {0}", value);
                         }
                     }
 
