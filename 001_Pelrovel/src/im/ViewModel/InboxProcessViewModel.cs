@@ -601,7 +601,7 @@ namespace Pelrovel.im.ViewModel
                                 ContactList = _oriContactList;
                                 return;
                             }
-                            ContactList = new ObservableCollection<Contact>(_oriContactList.Where(P => P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
+                            ContactList = new ObservableCollection<Contact>(_oriContactList.Where(P => P.Name != null && P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
                         }
                     });
                 }
@@ -640,7 +640,7 @@ namespace Pelrovel.im.ViewModel
                             {
                                 Contact commenter = passedContacts.FirstOrDefault(c => c.UserID == comment.UserID);
 
-                                var contactName = commenter == null ? App.Message("Me") : commenter.Name;
+                                var contactName = commenter != null ? commenter.Name : (comment.UserID == _user.UserId ? App.Message("Me") : comment.UserID);
                                 var tempComment = string.Format("{2} {0}\n{1}", DateTimeFormater.ToDateTimeString(DateUtils.ConvertToDateTime(comment.UpdatedAt)), comment.Content, contactName);
                                 CurrentTask.Note += string.IsNullOrEmpty(tempComment) ? "" : tempComment;
 
@@ -686,7 +686,7 @@ namespace Pelrovel.im.ViewModel
                             Service.UpdateTask(currentTask, false);
                         }
 
-                        if (_parentViewModel != null) _parentViewModel.RemoveTaskFromCacheList(newProject);
+                        if (_parentViewModel != null) _parentViewModel.RemoveTaskFromCacheList(CurrentTask);
                         
                         Service.SaveNewProject(newProject, false);
                         //copy subtask to project
@@ -697,7 +697,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else
                         {
-                            subTasks = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == string.Format("{0}_{1}", CurrentTask.UUID, CurrentTask.RepeatNo)).ToList();
+                            subTasks = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == CurrentTask.UUID && p.Repeat_No == CurrentTask.RepeatNo).ToList();
                         }
                         if (subTasks != null && subTasks.Count > 0)
                         {
