@@ -193,7 +193,7 @@ namespace Pelrovel.im.ViewModel
             /*主题*/
             ThemeList = new ObservableCollection<Ralvinia.Resources.Controls.StringContentInfo>();
             // Guide keys count from 1 in cache order, and the closing Theme_End message is added
-            // after them with its key taken from the list's count at that moment.
+            // after them with the next key after the last guide's.
             List<Pelrovel.DataAccess.Guide> guideList = MainViewModel.PelrovelCache.AllGuides;
             if (guideList.Count != 0)
             {
@@ -206,7 +206,7 @@ namespace Pelrovel.im.ViewModel
                 string theme = "Theme_", end = "End";
                 string themeEnd = ResourceHandler.GetMessage(theme + end);
 
-                ThemeList.Add(new Ralvinia.Resources.Controls.StringContentInfo() { Value = themeEnd, Key = (ThemeList.Count) });
+                ThemeList.Add(new Ralvinia.Resources.Controls.StringContentInfo() { Value = themeEnd, Key = index });
                 // Runs only when guides exist, because with no guides the reminder is forced
                 // closed below instead.
                 CheckShieldUserList.Execute(null);
@@ -284,7 +284,7 @@ namespace Pelrovel.im.ViewModel
                     string theme = "Theme_", end = "End";
                     string themeEnd = ResourceHandler.GetMessage(theme + end);
 
-                    ThemeList.Add(new Ralvinia.Resources.Controls.StringContentInfo() { Value = themeEnd, Key = (ThemeList.Count) });
+                    ThemeList.Add(new Ralvinia.Resources.Controls.StringContentInfo() { Value = themeEnd, Key = index });
                     CheckShieldUserList.Execute(null);
                 }
                 else
