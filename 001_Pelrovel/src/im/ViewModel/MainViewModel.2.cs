@@ -636,7 +636,7 @@ namespace Pelrovel.im.ViewModel
                     }
                     else
                     {
-                        t.Title += string.Format(" {0}", str);
+                        t.Title = string.IsNullOrEmpty(t.Title) ? str : t.Title + string.Format(" {0}", str);
                     }
                 }
 
