@@ -57,7 +57,7 @@ namespace Pelrovel.im.ViewModel
                                 {
                                     Comments.Add(new Model.Comment()
                                     {
-                                        Name = _contacts.FirstOrDefault(p => p.UserID == each.UserID).Name,
+                                        Name = _contacts.Where(p => p.UserID == each.UserID).Select(p => p.Name).FirstOrDefault() ?? each.UserID,
                                         Content = each.Content,
                                         DateTime = DateUtils.ConvertToDateTime(each.UpdatedAt)
                                     });
@@ -187,6 +187,7 @@ namespace Pelrovel.im.ViewModel
                             if (task == null) return;
                             // 获取最新数据
                             DataAccess.Task tmpTask = Service.GetTaskById(task.Id);
+                            if (tmpTask == null) return;
 
                             NewTaskViewModel.UnHandleBoxType(task);
 
@@ -603,7 +604,7 @@ namespace Pelrovel.im.ViewModel
                             foreach (var comment in comments)
                             {
                                 var contact = contacts.FirstOrDefault(c => c.UserID == comment.UserID);
-                                var memberName = contact == null ? App.Message("Me") : contact.Name;
+                                var memberName = contact != null ? contact.Name : (comment.UserID == PelrovelCache.UserInfo.UserId ? App.Message("Me") : comment.UserID);
                                 task.Note += string.Format("\n\n{2} {0}\n{1}", Application.DateHelper.DateTimeFormater.ToDateTimeString(DateUtils.ConvertToDateTime(comment.UpdatedAt)), comment.Content, memberName);
                             }
                         }
@@ -652,7 +653,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else
                         {
-                            subtasks = PelrovelCache.AllSubtasks.Where(p => p.Task_Id == string.Format("{0}_{1}", task.UUID, task.RepeatNo)).ToList();
+                            subtasks = PelrovelCache.AllSubtasks.Where(p => p.Task_Id == task.UUID && p.Repeat_No == task.RepeatNo).ToList();
                         }
                         if (subtasks != null && subtasks.Count > 0)
                         {
