@@ -250,7 +250,7 @@ namespace Pelrovel.im.ViewModel
                             {
                                 if (selected.BoxType == BoxTypes.Trash || selected.ArchivedAt != 0)
                                 {
-                                    break;
+                                    continue;
                                 }
                                 selectedTasks.Add(selected);
                             }
