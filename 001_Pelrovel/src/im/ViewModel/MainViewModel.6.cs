@@ -251,7 +251,7 @@ namespace Pelrovel.im.ViewModel
                     var reviews = PelrovelCache.UserInfo.DailyReviewTimes.Split(new char[] { ',' }).ToList();
 
                     var index = Convert.ToInt32(DateTime.Now.DayOfWeek);
-                    if (plannings.Count >= index + 1)
+                    if (plannings.Count >= (index == 0 ? 7 : index))
                     {
                         var ts = new TimeSpan();
                         if (index == 0) index = 6;
@@ -271,7 +271,7 @@ namespace Pelrovel.im.ViewModel
                     }
 
                     index = Convert.ToInt32(DateTime.Now.DayOfWeek);
-                    if (reviews.Count >= index + 1)
+                    if (reviews.Count >= (index == 0 ? 7 : index))
                     {
                         var ts = new TimeSpan();
                         if (index == 0) index = 6;
