@@ -100,6 +100,7 @@ namespace Pelrovel.im.ViewModel
 					{
 						if(item.DataType=="project")
 						{
+							isHave=false;
 							foreach (var project in tempContextGroupList)
 							{
 								if(project.ProjectId==item.UUID)
@@ -373,13 +374,13 @@ namespace Pelrovel.im.ViewModel
 				if (searchMode == "Current" && isSearch) {
 
 					projCompletedTaskList = projCompletedTaskList.Where<DataAccess.Task>(t => t.Note == null ? t.ProjectName == null ? t.Title.ToLower().Contains(taskConditions.ToLower()) : (t.Title.ToLower().Contains(taskConditions.ToLower())
-                        || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task" : t.Title.ToLower().Contains(taskConditions.ToLower()) && t.DataType == "task" || t.ProjectName == null ? t.Note.ToLower().Contains(taskConditions.ToLower())
-                        : (t.Note.ToLower().Contains(taskConditions.ToLower()) || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task").ToList<DataAccess.Task>();
+                        || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task" : t.Title.ToLower().Contains(taskConditions.ToLower()) && t.DataType == "task" || (t.ProjectName == null ? t.Note.ToLower().Contains(taskConditions.ToLower())
+                        : (t.Note.ToLower().Contains(taskConditions.ToLower()) || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task")).ToList<DataAccess.Task>();
 
 
 					projArchivedTaskList = projArchivedTaskList.Where<DataAccess.Task>(t => t.Note == null ? t.ProjectName == null ? t.Title.ToLower().Contains(taskConditions.ToLower()) : (t.Title.ToLower().Contains(taskConditions.ToLower())
-                        || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task" : t.Title.ToLower().Contains(taskConditions.ToLower()) && t.DataType == "task" || t.ProjectName == null ? t.Note.ToLower().Contains(taskConditions.ToLower())
-                        : (t.Note.ToLower().Contains(taskConditions.ToLower()) || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task").ToList<DataAccess.Task>();
+                        || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task" : t.Title.ToLower().Contains(taskConditions.ToLower()) && t.DataType == "task" || (t.ProjectName == null ? t.Note.ToLower().Contains(taskConditions.ToLower())
+                        : (t.Note.ToLower().Contains(taskConditions.ToLower()) || t.ProjectName.ToLower().Contains(taskConditions.ToLower())) && t.DataType == "task")).ToList<DataAccess.Task>();
 
 				}
 				if (projCompletedTaskList.Count > 0) {
