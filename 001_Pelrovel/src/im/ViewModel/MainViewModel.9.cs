@@ -660,7 +660,7 @@ namespace Pelrovel.im.ViewModel
             {
                 foreach (var each in tempTaskList)
                 {
-                    if (each.AssignmentItems != null)
+                    if (each.AssignmentItems != null && each.AssignmentItems.Count > 0)
                         queryList.Add(each);
                 }
                 var emails = queryList.Select(each => each.AssignmentItems[0].ContactEmail).Distinct();
@@ -683,6 +683,7 @@ namespace Pelrovel.im.ViewModel
                         foreach (var eachTask in query)
                         {
                             sortedTasks.Add(eachTask);
+                            tempTaskList.Remove(eachTask);
                         }
                     }
                 }
