@@ -1176,7 +1176,7 @@ namespace Pelrovel.im.ViewModel
         /// </summary>
         private void SetBoxType(DataAccess.Task task)
         {
-            if (task.Status == Status.active.ToString() && task.StartAt <= DateUtils.TotalMilliseconds(DateUtils.StartOfToday()))
+            if (task.Status == Status.active.ToString() && task.StartAt != 0 && task.StartAt <= DateUtils.TotalMilliseconds(DateUtils.StartOfToday()))
             {
                 task.BoxType = BoxTypes.Today;
             }
@@ -1224,9 +1224,9 @@ namespace Pelrovel.im.ViewModel
             }
             ProjectCommands.Remove(arg);
             // Navigation moves only when the main view has a ProjectTask and the open entry's Box
-            // UUID equals that task's UUID. It then goes to the first remaining project or, when
-            // none is left, to the inbox.
-            if (_mainViewModel.ProjectTask != null && _mainViewModel.CurrentNavigation.Box.UUID == _mainViewModel.ProjectTask.UUID)
+            // UUID equals that task's UUID, which is the removed project's UUID. It then goes to
+            // the first remaining project or, when none is left, to the inbox.
+            if (_mainViewModel.ProjectTask != null && _mainViewModel.CurrentNavigation.Box.UUID == _mainViewModel.ProjectTask.UUID && _mainViewModel.ProjectTask.UUID == arg.Box.UUID)
             {
                 if (ProjectCommands.Count > 0)
                 {
