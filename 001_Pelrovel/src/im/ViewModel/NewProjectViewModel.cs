@@ -62,7 +62,10 @@ namespace Pelrovel.im.ViewModel
             }
             else if (Task.StartAt > 0)
             {
-                BoxType = BoxTypes.Scheduled;
+                Task.BoxType = BoxTypes.Scheduled;
+                Task.Status = "inactive";
+
+                RaisePropertyChanged(() => BoxType);
             }
 
             RaisePropertyChanged(() => StartAtString);
@@ -185,7 +188,7 @@ namespace Pelrovel.im.ViewModel
             var startDateTime = DateUtils.ConvertToDateTime(Task.StartAt);
             var endDateTime = startDateTime.AddHours(1);
 
-            if (endDateTime.Day > startDateTime.Day)
+            if (endDateTime.Date > startDateTime.Date)
             {
                 endDateTime = endDateTime.AddHours(-endDateTime.Hour);
                 endDateTime = endDateTime.AddMinutes(-1);
@@ -457,7 +460,7 @@ namespace Pelrovel.im.ViewModel
                 {
                     if (value.Length > 255)
                     {
-                        value = value.Substring(0, 254);
+                        value = value.Substring(0, 255);
                     }
                     Task.Title = value;
 
