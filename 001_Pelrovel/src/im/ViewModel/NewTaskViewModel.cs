@@ -208,10 +208,10 @@ namespace Pelrovel.im.ViewModel
                             {
                                 DateTime _tmpEndAt = DateUtils.ConvertToDateTime(Task.EndAt);
                                 DateTime _EndAt = _tmpEndAt.AddHours(now.Hour + 2);
-                                if (_tmpEndAt.Hour == 22)
+                                if (now.Hour >= 22)
                                 {
-                                    _EndAt = _tmpEndAt.AddHours(-_EndAt.Hour);
-                                    _EndAt = _tmpEndAt.AddMinutes(-1);
+                                    _EndAt = _EndAt.AddHours(-_EndAt.Hour);
+                                    _EndAt = _EndAt.AddMinutes(-1);
                                 }
                                 Task.EndAt = DateUtils.TotalMilliseconds(_EndAt);
                             }
@@ -410,7 +410,7 @@ namespace Pelrovel.im.ViewModel
 
                     if (value.Length > 255)
                     {
-                        value = value.Substring(0, 254);
+                        value = value.Substring(0, 255);
                     }
                     Task.Title = value;
 
@@ -433,7 +433,7 @@ namespace Pelrovel.im.ViewModel
                 {
                     if (value.Length > 255)
                     {
-                        value = value.Substring(0, 254);
+                        value = value.Substring(0, 255);
                     }
 
                     Task.ProjectName = value;
@@ -745,6 +745,7 @@ namespace Pelrovel.im.ViewModel
             {
                 boxType = BoxTypes.Next;
             }
+            newvm.Task.BoxType = boxType;
             NewTaskViewModel.HandleBoxType(newvm.Task);
 
             newvm.IsOpen = false;
@@ -760,7 +761,7 @@ namespace Pelrovel.im.ViewModel
                 }
                 else if (task.RepeatMode == WEEKLY)
                 {
-                    if (task.RepeatDay == "1,2,3,4,5")
+                    if (task.RepeatDay == "1,2,3,4,5" && task.RepeatCycle <= 1)
                     {
                         newvm.SelectedRepeatMode = RepeatMode.Weekday;
                         newvm.RepeatCycle = 1;
@@ -1091,7 +1092,7 @@ namespace Pelrovel.im.ViewModel
         {
             DateTime dt = DateUtils.ConvertToDateTime(Task.StartAt);
             DateTime dt2 = dt.AddHours(1);
-            if (dt2.Day > dt.Day)
+            if (dt2.Date > dt.Date)
             {
                 dt2 = dt2.AddHours(-dt2.Hour);
                 dt2 = dt2.AddMinutes(-1);
@@ -1115,7 +1116,7 @@ namespace Pelrovel.im.ViewModel
         private String _repeatString;
         private bool _isInboxProcess = false;
         private DataAccess.Task _task;
-        private TReminder _settingReminder;
+        private TReminder _settingReminder = new TReminder();
 
         private DateTime _tmpStartAtTime;
 
@@ -2149,7 +2150,7 @@ namespace Pelrovel.im.ViewModel
             this.SelectedContacts = new ObservableCollection<Contact>();
 
             var sendtos = new List<Contact>();
-            AutoCompleted = true;
+            AutoCompleted = Task.AssignmentCount == 0 || AutoCompleted;
 
             var items = Pelrovel.Business.Service.GetAllPassedContacts();
 
@@ -3232,7 +3233,7 @@ namespace Pelrovel.im.ViewModel
             RepeatMonthlyString1s = new ObservableCollection<int>() { 1, 2, 3, 4, -1 };
 
             int weekOfMonth = WeekOfMonth(DateUtils.ConvertToDateTime(DateUtils.Now()));
-            MonthlyRepeatWeek1 = weekOfMonth == 5 ? -1 : weekOfMonth % 5;
+            MonthlyRepeatWeek1 = weekOfMonth >= 5 ? -1 : weekOfMonth;
 
             RepeatMonthlyString2s = new ObservableCollection<int>() { 1, 2, 3, 4, 5, 6, 0 };
             MonthlyRepeatWeek2 = (int)DateUtils.ConvertToDateTime(DateUtils.Now()).DayOfWeek;
