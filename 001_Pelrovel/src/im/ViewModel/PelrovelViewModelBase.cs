@@ -299,7 +299,7 @@ namespace Pelrovel.im.ViewModel
                     {
 
                         if (!pair.Key.Equals("Ungrouped"))
-                            AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = pair.Key, GroupNumber = pair.Value.Count() });
+                            AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = pair.Key, GroupNumber = ts.Count() });
                         ts.ForEach(t => AllTaskList.Add(t));
                     }
                 }
@@ -317,7 +317,7 @@ namespace Pelrovel.im.ViewModel
                     if (tt.Count() != 0)
                     {
                         if (!pair.Key.Equals("Ungrouped"))
-                            AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = pair.Key, GroupNumber = pair.Value.Count() });
+                            AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = pair.Key, GroupNumber = tt.Count() });
                         tt.ForEach(t => AllTaskList.Add(t));
                     }
                 }
@@ -356,6 +356,8 @@ namespace Pelrovel.im.ViewModel
             }
 
             MainViewModel.PelrovelCache.TrashedTask(task);
+            foreach (var ts in _groupCacheDic.Values)
+                ts.Remove(task);
             // _tasks is used without a null check here, so a list must already be loaded.
             _tasks.Remove(task);
 
@@ -737,6 +739,8 @@ namespace Pelrovel.im.ViewModel
         {
             // Runs once loading has finished, so regrouping starts only after _tasks and its extra
             // data are in place.
+            if (e.Error != null)
+                return;
             Sort();
         }
         #endregion
