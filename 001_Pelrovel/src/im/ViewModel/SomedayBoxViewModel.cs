@@ -324,8 +324,12 @@ namespace Pelrovel.im.ViewModel
                 var list = tasks.Where(t => t.ContextId == context.UUID).ToList();
                 if (list.Count > 0)
                 {
+                    if (group.ContainsKey(context.Name))
+                    {
+                        list.AddRange(group[context.Name]);
+                    }
                     list.Sort(TaskSomedayComparer.GetInstance());
-                    group.Add(context.Name, list);
+                    group[context.Name] = list;
                 }
 
             }
@@ -355,8 +359,12 @@ namespace Pelrovel.im.ViewModel
                 var list = tasks.Where(t => t.ProjectId == each.UUID).ToList();
                 if (list.Count > 0)
                 {
+                    if (group.ContainsKey(each.Title))
+                    {
+                        list.AddRange(group[each.Title]);
+                    }
                     list.Sort(TaskSomedayComparer.GetInstance());
-                    group.Add(each.Title, list);
+                    group[each.Title] = list;
                 }
 
             }
