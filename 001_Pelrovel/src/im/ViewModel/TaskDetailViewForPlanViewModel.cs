@@ -81,7 +81,7 @@ namespace Pelrovel.im.ViewModel
                         Name = contact == null ? maybeEmail : contact.Name,
                         Content = cmt.Content,
                         DateTime = DateUtils.ConvertToDateTime(cmt.UpdatedAt),
-                        Author = _user.UserId
+                        Author = maybeEmail
                     });
                 }
             }
@@ -242,6 +242,7 @@ namespace Pelrovel.im.ViewModel
 
                 }
 
+                IsReminderVisible = false;
                 return new ObservableCollection<string>();
             }
         }
@@ -379,6 +380,7 @@ namespace Pelrovel.im.ViewModel
                 if (string.IsNullOrWhiteSpace(s.Title))
                 {
                     LoadSubtask();
+                    return;
                 }
 
                 Service.UpdateSubtask(s, false);
@@ -736,7 +738,7 @@ namespace Pelrovel.im.ViewModel
                             foreach (var comment in comments)
                             {
                                 Contact c = contacts.FirstOrDefault(c1 => c1.UserID == comment.UserID);
-                                var contactName = c == null ? App.Message("Me") : c.Name;
+                                var contactName = c != null ? c.Name : (comment.UserID == _user.UserId ? App.Message("Me") : comment.UserID);
                                 var format = string.Format("{2} {0}\n{1}",
                                     DateTimeFormater.ToDateTimeString(DateUtils.ConvertToDateTime(comment.UpdatedAt)),
                                     comment.Content, contactName);
@@ -792,7 +794,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else
                         {
-                            subtaskList = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == string.Format("{0}_{1}", CurrentTask.UUID, CurrentTask.RepeatNo)).ToList();
+                            subtaskList = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == CurrentTask.UUID && p.Repeat_No == CurrentTask.RepeatNo).ToList();
                         }
 
 
@@ -871,7 +873,7 @@ namespace Pelrovel.im.ViewModel
                                 ContactList = _oriContactList;
                                 return;
                             }
-                            ContactList = new ObservableCollection<Contact>(_oriContactList.Where(P => P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
+                            ContactList = new ObservableCollection<Contact>(_oriContactList.Where(P => P.Name != null && P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
                         }
                     });
                 }
@@ -1034,6 +1036,7 @@ namespace Pelrovel.im.ViewModel
                     IsContextNameVisible = true;
                     return _currentTask.ContextName;
                 }
+                IsContextNameVisible = false;
                 return string.Empty;
             }
         }
@@ -1047,6 +1050,7 @@ namespace Pelrovel.im.ViewModel
                     IsProjectVisible = true;
                     return _currentTask.ProjectName;
                 }
+                IsProjectVisible = false;
                 return string.Empty;
             }
         }
@@ -1270,7 +1274,11 @@ namespace Pelrovel.im.ViewModel
                 return;
             }
 
-            CurrentTask = MainViewModel.PelrovelCache.AllLivedTasks.FirstOrDefault(t => t.UUID == CurrentTask.UUID);
+            Task refreshedTask = MainViewModel.PelrovelCache.AllLivedTasks.FirstOrDefault(t => t.UUID == CurrentTask.UUID);
+            if (refreshedTask != null)
+            {
+                CurrentTask = refreshedTask;
+            }
             RaisePropertyChanged("TaskTimeScope");
             RaisePropertyChanged("ForwardContactorName");
             RaisePropertyChanged("ContextName");
