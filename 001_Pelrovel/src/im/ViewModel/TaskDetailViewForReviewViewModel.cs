@@ -854,7 +854,7 @@ namespace Pelrovel.im.ViewModel
                             foreach (TComment comment in comments)
                             {
                                 Contact contact = contacts.FirstOrDefault(c => c.UserID == comment.UserID);
-                                string name = (contact == null) ? App.Message("Me") : contact.Name;
+                                string name = (contact != null) ? contact.Name : (comment.UserID == this._user.UserId ? App.Message("Me") : comment.UserID);
                                 string commentStr = string.Format("{2} {0}\n{1}", DateTimeFormater.ToDateTimeString(DateUtils.ConvertToDateTime(comment.UpdatedAt)), comment.Content, name);
                                 this.CurrentTask.Note += string.IsNullOrEmpty(commentStr) ? "" : commentStr;
                                 if (comments.IndexOf(comment) != comments.Count - 1)
@@ -902,7 +902,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else
                         {
-                            subtasks = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == string.Format("{0}_{1}", CurrentTask.UUID, CurrentTask.RepeatNo)).ToList();
+                            subtasks = MainViewModel.PelrovelCache.AllSubtasks.Where(p => p.Task_Id == CurrentTask.UUID && p.Repeat_No == CurrentTask.RepeatNo).ToList();
                         }
                         if (subtasks != null && subtasks.Count > 0)
                         {
@@ -1080,6 +1080,7 @@ namespace Pelrovel.im.ViewModel
                 if (string.IsNullOrWhiteSpace(s.Title))
                 {
                     this.LoadSubtask();
+                    return;
                 }
                 Service.UpdateSubtask(s, false);
 
@@ -1246,7 +1247,7 @@ namespace Pelrovel.im.ViewModel
                             }
 
                             this.ContactList = new ObservableCollection<Contact>(this._oriContactList.Where(
-                                P => P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
+                                P => !string.IsNullOrEmpty(P.Name) && P.Name.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase)));
                         }
                     });
                 }
@@ -1265,14 +1266,22 @@ namespace Pelrovel.im.ViewModel
                 return;
             }
 
+            Task refreshedTask;
             if (this.CurrentTask.CompletedAt == 0)
             {
-                this.CurrentTask = MainViewModel.PelrovelCache.AllLivedTasks.FirstOrDefault(t => t.UUID == this.CurrentTask.UUID);
+                refreshedTask = MainViewModel.PelrovelCache.AllLivedTasks.FirstOrDefault(t => t.UUID == this.CurrentTask.UUID);
             }
             else
             {
-                this.CurrentTask = MainViewModel.PelrovelCache.AllCompletedTasks.FirstOrDefault(t => t.UUID == this.CurrentTask.UUID);
+                refreshedTask = MainViewModel.PelrovelCache.AllCompletedTasks.FirstOrDefault(t => t.UUID == this.CurrentTask.UUID);
             }
+
+            if (refreshedTask == null)
+            {
+                return;
+            }
+
+            this.CurrentTask = refreshedTask;
 
             this.RaisePropertyChanged("TaskTimeScope");
             this.RaisePropertyChanged("ForwardContactorName");
