@@ -1131,6 +1131,7 @@ namespace Pelrovel.im.ViewModel
                 if (string.IsNullOrWhiteSpace(s.Title))
                 {
                     this.LoadSubtask();
+                    return;
                 }
                 Pelrovel.Business.Service.UpdateSubtask(s, false);
                 this.LoadSubtask();
@@ -1281,7 +1282,7 @@ namespace Pelrovel.im.ViewModel
                             {
                                 // 找到对应的联系人
                                 Contact contact = allContact.FirstOrDefault(c => c.UserID == comment.UserID);
-                                string userName = (contact == null) ? App.Message("Me") : contact.Name;
+                                string userName = (contact != null) ? contact.Name : (comment.UserID == _user.UserId ? App.Message("Me") : comment.UserID);
                                 string commentString = string.Format("{2} {0}\n{1}",
                                     DateTimeFormater.ToDateTimeString(DateUtils.ConvertToDateTime(comment.UpdatedAt)), comment.Content, userName);
                                 this.CurrentTask.Note += (string.IsNullOrEmpty(commentString) ? "" : commentString);
@@ -1346,7 +1347,7 @@ namespace Pelrovel.im.ViewModel
                         }
                         else
                         {
-                            taskSubTasks = MainViewModel.PelrovelCache.AllSubtasks.Where((SubTask p) => p.Task_Id == this.CurrentTask.UUID + "_" + this.CurrentTask.RepeatNo).ToList<SubTask>();
+                            taskSubTasks = MainViewModel.PelrovelCache.AllSubtasks.Where((SubTask p) => p.Task_Id == this.CurrentTask.UUID && p.Repeat_No == this.CurrentTask.RepeatNo).ToList<SubTask>();
                         }
 
                         if (taskSubTasks != null && taskSubTasks.Count > 0)
