@@ -189,13 +189,13 @@ namespace Pelrovel.im.ViewModel
 
         public void SaveTasks()
         {
+            List<Task> tasks = new List<Task>();
+            this.TodayTasks.OfType<Task>().ToList().ForEach(t => tasks.Add(t));
+
+            this.NextTasks.OfType<Task>().ToList().ForEach(t => tasks.Add(t));
+
             Action saveAction = () =>
                 {
-                    List<Task> tasks = new List<Task>();
-                    this.TodayTasks.OfType<Task>().ToList().ForEach(t => tasks.Add(t));
-
-                    this.NextTasks.OfType<Task>().ToList().ForEach(t => tasks.Add(t));
-
                     tasks.ForEach(t => MainViewModel.PelrovelCache.UpdateTask(t));
                 };
 
@@ -366,8 +366,16 @@ namespace Pelrovel.im.ViewModel
                 {
                     //NextTasks顺序是固定的【用Pos字段控制顺序】
                     // 便于大家预估时间，确定优先级。
-                    subList.Sort(TaskTodayOtherComparer.GetInstance());
-                    relDict.Add(each.Title, subList);
+                    if (relDict.ContainsKey(each.Title))
+                    {
+                        relDict[each.Title].AddRange(subList);
+                        relDict[each.Title].Sort(TaskTodayOtherComparer.GetInstance());
+                    }
+                    else
+                    {
+                        subList.Sort(TaskTodayOtherComparer.GetInstance());
+                        relDict.Add(each.Title, subList);
+                    }
                 }
             }
 
@@ -621,13 +629,21 @@ namespace Pelrovel.im.ViewModel
 
                         this.NextTasks.Remove(task);
 
+                        if (this._nextDic != null)
+                        {
+                            foreach (var list in this._nextDic.Values)
+                            {
+                                list.Remove(task);
+                            }
+                        }
+
                         for (var i = this.NextTasks.Count() - 1; i >= 0; i--)
                         {
-                            if (i == this.NextTasks.Count() - 1 && this.NextTasks[i] is TaskGroupHeaderItem)
+                            if (i == this.NextTasks.Count() - 1 && this.NextTasks[i] is TaskGroupHeaderItem && !((TaskGroupHeaderItem)this.NextTasks[i]).IsCollapse)
                             {
                                 this.NextTasks.RemoveAt(i);
                             }
-                            else if (i < this.NextTasks.Count() - 1 && this.NextTasks[i] is TaskGroupHeaderItem && this.NextTasks[i + 1] is TaskGroupHeaderItem)
+                            else if (i < this.NextTasks.Count() - 1 && this.NextTasks[i] is TaskGroupHeaderItem && !((TaskGroupHeaderItem)this.NextTasks[i]).IsCollapse && this.NextTasks[i + 1] is TaskGroupHeaderItem)
                             {
                                 this.NextTasks.RemoveAt(i);
                             }
