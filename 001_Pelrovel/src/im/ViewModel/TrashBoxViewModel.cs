@@ -164,7 +164,7 @@ namespace Pelrovel.im.ViewModel
                         continue;
                     }
 
-                    AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = each.Key, GroupNumber = each.Value.Count() });
+                    AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = each.Key, GroupNumber = taskList.Count() });
                     taskList.ForEach(t => { AllTaskList.Add(t); });
 
                 }
@@ -182,7 +182,7 @@ namespace Pelrovel.im.ViewModel
                         continue;
                     }
 
-                    AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = each.Key, GroupNumber = each.Value.Count() });
+                    AllTaskList.Add(new TaskGroupHeaderItem { GroupHeaderName = each.Key, GroupNumber = filter.Count() });
                     filter.ForEach(t => { AllTaskList.Add(t); });
                 }
 
@@ -513,8 +513,12 @@ namespace Pelrovel.im.ViewModel
                 List<Pelrovel.DataAccess.Task> ctxTasks = tasks.Where(t => t.ContextId == context.UUID).ToList();
                 if (ctxTasks.Count > 0)
                 {
+                    if (ret.ContainsKey(context.Name))
+                    {
+                        ctxTasks.AddRange(ret[context.Name]);
+                    }
                     ctxTasks.Sort(TaskTrashComparer.GetInstance());
-                    ret.Add(context.Name, ctxTasks);
+                    ret[context.Name] = ctxTasks;
                 }
             }
 
@@ -538,8 +542,12 @@ namespace Pelrovel.im.ViewModel
                 List<Pelrovel.DataAccess.Task> projTasks = tasks.Where(t => t.ProjectId == each.UUID).ToList();
                 if (projTasks.Count > 0)
                 {
+                    if (ret.ContainsKey(each.Title))
+                    {
+                        projTasks.AddRange(ret[each.Title]);
+                    }
                     projTasks.Sort(TaskTrashComparer.GetInstance());
-                    ret.Add(each.Title, projTasks);
+                    ret[each.Title] = projTasks;
                 }
             }
 
