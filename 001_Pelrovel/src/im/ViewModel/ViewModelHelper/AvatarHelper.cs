@@ -36,11 +36,12 @@ namespace Pelrovel.im.ViewModel.ViewModelHelper
                         return false;
                     }
                     var buf = Convert.FromBase64String(response.Body);
-                    var ms = new MemoryStream(buf);
-                    System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-
-                    // get full path of exe file
-                    SaveImage(img,userInfo.UserId);
+                    using (var ms = new MemoryStream(buf))
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                    {
+                        // get full path of exe file
+                        SaveImage(img,userInfo.UserId);
+                    }
 
                 }
                 catch (FormatException)
@@ -69,14 +70,15 @@ namespace Pelrovel.im.ViewModel.ViewModelHelper
                     {
                         if (string.IsNullOrWhiteSpace(response.Body))
                         {
-                            return false;
+                            continue;
                         }
                         var buf = Convert.FromBase64String(response.Body);
-                        var ms = new MemoryStream(buf);
-                        System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-
-                        // get full path of exe file
-                        SaveImage(img, trustEntity.UserID);
+                        using (var ms = new MemoryStream(buf))
+                        using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                        {
+                            // get full path of exe file
+                            SaveImage(img, trustEntity.UserID);
+                        }
                     }
                     catch (FormatException)
                     {
