@@ -236,7 +236,7 @@ namespace Pelrovel.im.ViewModel
                 List<DataAccess.Task> delegateList = new List<DataAccess.Task>();
                 foreach (DataAccess.Task t in _allLeft)
                 {
-                    if (t.AssignmentItems != null)
+                    if (t.AssignmentItems != null && t.AssignmentItems.Count > 0)
                     {
                         delegateList.Add(t);
                     }
@@ -399,8 +399,9 @@ namespace Pelrovel.im.ViewModel
                 currentList = tasks.Where(t => t.ContextId == context.UUID).ToList();
                 if (currentList.Count > 0)
                 {
+                    if (result.ContainsKey(context.Name)) currentList.AddRange(result[context.Name]);
                     currentList.Sort(TaskWaitingComparer.GetInstance());
-                    result.Add(context.Name, currentList);
+                    result[context.Name] = currentList;
                 }
             }
 
@@ -425,8 +426,9 @@ namespace Pelrovel.im.ViewModel
                 currentList = tasks.Where(t => t.ProjectId == each.UUID).ToList();
                 if (currentList.Count > 0)
                 {
+                    if (result.ContainsKey(each.Title)) currentList.AddRange(result[each.Title]);
                     currentList.Sort(TaskWaitingComparer.GetInstance());
-                    result.Add(each.Title, currentList);
+                    result[each.Title] = currentList;
                 }
             }
 
