@@ -93,7 +93,12 @@ namespace Ralvinia.Resources.Controls
         /// Zero means the goal is not trashed; any other value switches the menu to Restore only.
         /// </summary>
         public static readonly DependencyProperty TranshAtProperty =
-            DependencyProperty.Register("TranshAt", typeof(long), typeof(GoalBar), new PropertyMetadata((long)0)); 
+            DependencyProperty.Register("TranshAt", typeof(long), typeof(GoalBar), new PropertyMetadata((long)0,(s,arg)=>{
+                GoalBar gb = s as GoalBar;
+                if(gb == null) return;
+                SelectedCountProperty.GetMetadata(gb).PropertyChangedCallback(gb,
+                    new DependencyPropertyChangedEventArgs(SelectedCountProperty, gb.SelectedCount, gb.SelectedCount));
+            })); 
          
 
         public static readonly DependencyProperty ShowGoalDetailCommandProperty =
@@ -212,6 +217,7 @@ namespace Ralvinia.Resources.Controls
         {
             base.OnApplyTemplate();
 
+            this.MouseDoubleClick -= GoalBar_MouseDoubleClick;
             this.MouseDoubleClick += GoalBar_MouseDoubleClick;
             EditContextItem = this.GetTemplateChild(EditMenuItem) as MenuItem;
             TranshContextItem = this.GetTemplateChild(DeleteMenuItem) as MenuItem;
