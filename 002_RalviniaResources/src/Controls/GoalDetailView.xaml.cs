@@ -81,6 +81,7 @@ namespace Ralvinia.Resources.Controls
         protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
         {
             sv.ScrollToVerticalOffset(sv.VerticalOffset + e.Delta * (-1) / 3);
+            e.Handled = true;
             base.OnPreviewMouseWheel(e);
         }
     }
