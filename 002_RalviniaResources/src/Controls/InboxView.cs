@@ -90,7 +90,7 @@ namespace Ralvinia.Resources.Controls
 
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                if (e.NewItems == null || e.NewItems.Count == 0)
+                if (Items.Count == 0)
                 {
                     ShowEncourage = true;
 
