@@ -348,11 +348,12 @@ namespace Ralvinia.Resources.Controls
                 _isEnter = true;
 
                 int atStart = contentTb.Text.LastIndexOf(' ', contentTb.CaretIndex - 1);
+                string afterCaret = contentTb.Text.Substring(contentTb.CaretIndex);
                 // replacing selected popup symbol with the new item
-                contentTb.Text = contentTb.Text.Substring(0, atStart + 2) + newItem + " ";
+                contentTb.Text = contentTb.Text.Substring(0, atStart + 2) + newItem + " " + afterCaret;
 
 
-                contentTb.CaretIndex = contentTb.CaretIndex + contentTb.Text.Length;
+                contentTb.CaretIndex = contentTb.Text.Length - afterCaret.Length;
 
                 switch (_popupType)
                 {
