@@ -159,9 +159,8 @@ namespace Ralvinia.Resources.Controls
                 cbSelect = sender as ComboBox;
                 cbSelect.Visibility = System.Windows.Visibility.Hidden;
 
-                // An empty selection makes SelectedValue null, which falls back to 0:00 rather
-                // than keeping the previous time.
-                TimeProperty = cbSelect.SelectedValue as TimeSpan? ?? new TimeSpan(0, 0, 0);
+                // An empty selection makes SelectedValue null, which keeps the previous time.
+                TimeProperty = cbSelect.SelectedValue as TimeSpan? ?? TimeProperty;
 
                 var TxtBlock = GetTemplateChild(PART_TXTBLOCK) as TextBlock;
                 TxtBlock.Visibility = System.Windows.Visibility.Visible;
