@@ -77,8 +77,10 @@ namespace Install
         public static void SetInstallKey(string installKey)
         {
             CheckRalviniaKeyIsExistedOrCreate();
-            var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Ralvinia", true);
-            key.SetValue("InstallKey", installKey);
+            using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Ralvinia", true))
+            {
+                key.SetValue("InstallKey", installKey);
+            }
         }
 
         private static void CheckRalviniaKeyIsExistedOrCreate()
@@ -87,8 +89,14 @@ namespace Install
             if (key == null)
             {
                 RegistryKey localeMachine = Registry.CurrentUser;
-                RegistryKey soft = localeMachine.OpenSubKey("SOFTWARE", true);
-                soft.CreateSubKey("Ralvinia");
+                using (RegistryKey soft = localeMachine.OpenSubKey("SOFTWARE", true))
+                {
+                    soft.CreateSubKey("Ralvinia").Close();
+                }
+            }
+            else
+            {
+                key.Close();
             }
         } 
     }
