@@ -327,7 +327,7 @@ namespace Pelrovel.im.ViewModel
                 var eachList = tasks.Where(t => t.ProjectId == each.UUID).OrderBy(p => p.Pos).ToList(); ;
                 if (eachList.Count() > 0)
                 {
-                    res.Add(each.Title, eachList);
+                    res[each.Title] = res.ContainsKey(each.Title) ? res[each.Title].Concat(eachList).OrderBy(p => p.Pos).ToList() : eachList;
                 }
             }
             //notProject
@@ -348,8 +348,12 @@ namespace Pelrovel.im.ViewModel
                 var eachList = tasks.Where(t => t.ContextId == context.UUID).ToList();
                 if (eachList.Count > 0)
                 {
+                    if (res.ContainsKey(context.Name))
+                    {
+                        eachList.AddRange(res[context.Name]);
+                    }
                     eachList.Sort(TaskNextComparer.GetInstance());
-                    res.Add(context.Name, eachList);
+                    res[context.Name] = eachList;
                 }
             }
             //noContext

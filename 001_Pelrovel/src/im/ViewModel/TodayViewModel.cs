@@ -433,9 +433,9 @@ namespace Pelrovel.im.ViewModel
         /// Groups by context in the order AllContexts gives. Now tasks come first, then one group
         /// per context named by its Name, then tasks with a blank ContextId. Now tasks are left out
         /// of later groups by UUID, so each task appears at most once. A task whose ContextId
-        /// matches no cached context falls in none of the groups and is not listed. Context names
-        /// must be unique and differ from the Now and no-context labels, since a repeated key makes
-        /// Add throw.
+        /// matches no cached context falls in none of the groups and is not listed. Contexts with
+        /// the same name share one group; a name equal to the Now or no-context label makes Add
+        /// throw.
         /// </summary>
         protected static Dictionary<string, List<Task>> GroupByContext(List<Task> tasks)
         {
@@ -458,8 +458,12 @@ namespace Pelrovel.im.ViewModel
                 ).ToList();
                 if (each_tasks.Count > 0)
                 {
+                    if (groupedtasks.ContainsKey(context.Name))
+                    {
+                        each_tasks.AddRange(groupedtasks[context.Name]);
+                    }
                     each_tasks.Sort(TaskTodayOtherComparer.GetInstance());
-                    groupedtasks.Add(context.Name, each_tasks);
+                    groupedtasks[context.Name] = each_tasks;
                 }
             }
             // 将没有context的任务加到group的结尾
@@ -477,7 +481,7 @@ namespace Pelrovel.im.ViewModel
         /// Follows the same scheme as GroupByContext, but with projects. Each cached project is a
         /// Task whose Title names its group, and tasks match on ProjectId. Tasks with a blank
         /// ProjectId come last. A ProjectId that names no cached project leaves the task out of
-        /// every group, and two projects with the same title make Add throw.
+        /// every group; projects with the same title share one group.
         /// </summary>
         protected static Dictionary<string, List<Task>> GroupByProject(List<Task> tasks)
         {
@@ -498,8 +502,12 @@ namespace Pelrovel.im.ViewModel
                                             ) .ToList();
                 if (each_tasks.Count > 0)
                 {
+                    if (groupedtasks.ContainsKey(each.Title))
+                    {
+                        each_tasks.AddRange(groupedtasks[each.Title]);
+                    }
                     each_tasks.Sort(TaskTodayOtherComparer.GetInstance());
-                    groupedtasks.Add(each.Title, each_tasks);
+                    groupedtasks[each.Title] = each_tasks;
                 }
             }
             var t_no_project = tasks.Where(t => string.IsNullOrWhiteSpace(t.ProjectId) &&

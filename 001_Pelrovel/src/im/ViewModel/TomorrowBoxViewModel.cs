@@ -405,8 +405,12 @@ namespace Pelrovel.im.ViewModel
 
                 if (groupTask.Count > 0)
                 {
+                    if (dic.ContainsKey(context.Name))
+                    {
+                        groupTask.AddRange(dic[context.Name]);
+                    }
                     groupTask.Sort(TaskTodayOtherComparer.GetInstance());
-                    dic.Add(context.Name, groupTask);
+                    dic[context.Name] = groupTask;
                 }
             }
 
@@ -442,8 +446,12 @@ namespace Pelrovel.im.ViewModel
 
                 if (groupTask.Count > 0)
                 {
+                    if (dic.ContainsKey(each.Title))
+                    {
+                        groupTask.AddRange(dic[each.Title]);
+                    }
                     groupTask.Sort(TaskTodayOtherComparer.GetInstance());
-                    dic.Add(each.Title, groupTask);
+                    dic[each.Title] = groupTask;
                 }
             }
 
