@@ -76,6 +76,7 @@ namespace Ralvinia.Resources.Controls
             // The wheel delta is sign-flipped and divided by three in integer math: a notch of
             // +120 gives -40, moving the offset 40 up, while -120 moves it 40 down.
             sv.ScrollToVerticalOffset(sv.VerticalOffset + e.Delta * -1 / 3);
+            e.Handled = true;
             base.OnPreviewMouseWheel(e);
         }
     }

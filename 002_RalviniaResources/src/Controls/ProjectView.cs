@@ -89,6 +89,7 @@ namespace Ralvinia.Resources.Controls
             // 120 gives 120 * -1 / 3 = -40, scrolling 40 units up, and -120 gives +40, scrolling
             // down. Integer division drops any remainder.
             sv.ScrollToVerticalOffset(sv.VerticalOffset + e.Delta * -1 / 3);
+            e.Handled = true;
             base.OnPreviewMouseWheel(e);
         }
     }
