@@ -178,6 +178,7 @@ namespace Pelrovel.Tests
             Assert.Equal(DateTime.MinValue, DateUtils.GetBoxEndAt("", DayOfWeek.Monday));
             // A Sunday belongs to the week that began the Monday before.
             Assert.Equal(new DateTime(2021, 3, 1), DateUtils.StartOfWeek(new DateTime(2021, 3, 7, 10, 0, 0), DayOfWeek.Monday));
+            Assert.True(DateUtils.AtSameWeek(DateUtils.StartOfWeek(today, DayOfWeek.Monday).AddDays(6).AddHours(15)));
             Assert.Equal(new DateTime(2020, 2, 29), DateUtils.EndOfMonth(new DateTime(2020, 2, 10)));
         }
 
@@ -197,8 +198,11 @@ namespace Pelrovel.Tests
             Assert.True(task.IsInTodayBox);
             Assert.False(task.IsInTomorrowBox);
 
+            // A task that lasts an hour still lasts an hour once moved to tomorrow.
+            task.EndAt = task.StartAt + 3600000;
             task.SetTaskBox(new Pelrovel.im.Model.Box { BoxType = BoxTypes.Tomorrow });
             Assert.Equal(DateUtils.StartOfTomorrowMills(), task.StartAt);
+            Assert.Equal(DateUtils.StartOfTomorrowMills() + 3600000, task.EndAt);
             Assert.True(task.IsInTomorrowBox);
             Assert.False(task.IsInTodayBox);
 

@@ -46,7 +46,7 @@ namespace Pelrovel.Tests
             const string body = @"{
                 ""usn"": 40, ""max_usn"": 90,
                 ""user"": { ""nickname"": ""Al"", ""usn"": 7, ""daily_planning_times"": [""09:00"", ""09:30""] },
-                ""projects"": [ { ""uuid"": ""p1"", ""usn"": 38, ""name"": ""House"", ""status"": ""1"", ""updated"": 5 } ],
+                ""projects"": [ { ""uuid"": ""p1"", ""usn"": 38, ""name"": ""House"", ""status"": ""1"", ""created"": 3, ""updated"": 5 } ],
                 ""tasks"": [ {
                     ""uuid"": ""t1"", ""usn"": 39, ""title"": ""Paint"", ""project"": ""p1"", ""attribute"": ""next"",
                     ""priority"": 3, ""datatype"": ""task"", ""tags"": [""home"", ""diy""],
@@ -67,6 +67,7 @@ namespace Pelrovel.Tests
             Assert.Equal("project", project.DataType);
             Assert.Equal("House", project.Title);
             Assert.Equal(38, project.USN);
+            Assert.Equal(3, project.CreateAt);
 
             Task task = many.tasks.Single().ToTask();
             Assert.Equal("task", task.DataType);

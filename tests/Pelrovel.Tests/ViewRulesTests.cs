@@ -105,6 +105,8 @@ namespace Pelrovel.Tests
                 T("d", priority: 2, updatedAt: 50),
             };
             Assert.Equal("d,c,a,b", Order(tasks, TaskSomedayComparer.GetInstance()));
+            // List.Sort may compare a task with itself; anything but 0 makes it throw.
+            Assert.Equal(0, TaskSomedayComparer.GetInstance().Compare(tasks[0], tasks[0]));
         }
 
         [Fact]
