@@ -13,7 +13,7 @@ namespace Pelrovel.Tests
     // prompts and the task reminders that run without WPF or a database.
     public class OrganizeTests
     {
-        // Jobs 6, 7, 9: a sidebar entry carries the kind of its record, which decides the view it
+        // A sidebar entry carries the kind of its record, which decides the view it
         // opens, and a frozen project is shown as inactive.
         [Fact]
         public void SidebarEntriesOpenTheViewOfTheirKind()
@@ -29,7 +29,7 @@ namespace Pelrovel.Tests
             Assert.Equal(new object[] { BoxTypes.Goal, "g", "Fit" }, new object[] { goal.BoxType, goal.UUID, goal.Name });
         }
 
-        // Jobs 13, 14: the plan and review prompts come at today's entry of the user's
+        // The plan and review prompts come at today's entry of the user's
         // Monday-first lists.
         [Fact]
         public void PlanAndReviewPromptsUseTodaysEntryOfTheWeek()
@@ -48,7 +48,7 @@ namespace Pelrovel.Tests
             Assert.Equal(TimeSpan.FromHours(10 + dayOfWeek), PelrovelCache.DailyReviewingTime);
         }
 
-        // Job 16: the reminder shows the task's start and deadline, "/" where it has none.
+        // The reminder shows the task's start and deadline, "/" where it has none.
         [Fact]
         public void ReminderShowsTheStartAndTheDeadline()
         {

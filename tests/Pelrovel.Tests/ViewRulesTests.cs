@@ -24,7 +24,7 @@ namespace Pelrovel.Tests
             return string.Join(",", tasks.Select(t => t.UUID));
         }
 
-        // Job 3: the Next box lists its tasks in the order they were dragged into.
+        // The Next box lists its tasks in the order they were dragged into.
         [Fact]
         public void NextBoxListsTasksInTheirDraggedOrder()
         {
@@ -35,7 +35,7 @@ namespace Pelrovel.Tests
             Assert.Equal("a,b,c", Order(tasks, TaskNextComparer.GetInstance()));
         }
 
-        // Job 5: a new subtask goes after the last one, leaving room for later moves.
+        // A new subtask goes after the last one, leaving room for later moves.
         [Fact]
         public void NewSubtasksGoAfterTheLastWithRoomBetween()
         {
