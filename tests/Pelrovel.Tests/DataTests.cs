@@ -131,7 +131,7 @@ namespace Pelrovel.Tests
                 dir = Path.GetDirectoryName(dir);
             }
             Assert.NotNull(dir);
-            string script = File.ReadAllText(Path.Combine(dir, "001_Pelrovel", "db", "ralvinia.sql"));
+            string script = File.ReadAllText(Path.Combine(dir, "Pelrovel", "db", "ralvinia.sql"));
 
             var tables = Regex.Matches(script, @"CREATE TABLE \[(\w+)\] \((.*?)\n\)\r?\nGO", RegexOptions.Singleline).Cast<Match>()
                 .ToDictionary(t => t.Groups[1].Value, t => Regex.Matches(t.Groups[2].Value, @"^\s*\[(\w+)\] (\w+)(?:\([\d,]+\))?[^,\n]*?(NOT NULL|NULL),?$", RegexOptions.Multiline).Cast<Match>()

@@ -32,13 +32,13 @@ namespace Pelrovel.Tests
         {
             string root = RepoRoot();
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            var dictionary = XDocument.Load(Path.Combine(root, "001_Pelrovel", "src", "im", "Presentation", "Resource", "StringResource.en-US.xaml"));
+            var dictionary = XDocument.Load(Path.Combine(root, "Pelrovel", "src", "im", "Presentation", "Resource", "StringResource.en-US.xaml"));
             var keys = new HashSet<string>(dictionary.Root.Elements().Select(e => (string)e.Attribute(x + "Key")));
 
             var wanted = new HashSet<string>();
             var lookup = new Regex("(?:\\bMessage|GetMessage|[^y]FindResource)\\(\\s*\"([^\"]+)\"");
             var groupTitle = new Regex("\"(GroupTitle\\w+)\"");
-            foreach (string dir in new[] { "001_Pelrovel", "002_RalviniaResources" })
+            foreach (string dir in new[] { "Pelrovel", "Ralvinia.Resources" })
             {
                 foreach (string file in Directory.GetFiles(Path.Combine(root, dir, "src"), "*.cs", SearchOption.AllDirectories))
                 {
