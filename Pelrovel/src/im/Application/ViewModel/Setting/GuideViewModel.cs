@@ -105,8 +105,8 @@ namespace Pelrovel.im.Application.ViewModel.Setting
             {
                 return new RelayCommand<String>((path) =>
                 {
-                    FileInfo Page_1 = new FileInfo(path);
-                    long fileSize = Page_1.Length;
+                    FileInfo importFile = new FileInfo(path);
+                    long fileSize = importFile.Length;
                     // Integer division: 102,399 bytes gives 99 and is accepted, while 102,400
                     // gives 100 and is refused, so files of 100 KB or more are rejected.
                     if(fileSize / 1024 >= 100)

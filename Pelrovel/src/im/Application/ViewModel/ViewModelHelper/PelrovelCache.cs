@@ -389,38 +389,38 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
         /// </summary>
         public void TrashTaskByCompleteOrTrashGoal(string uuid)
         {
-            var linjiantask = Service.GetAllLiveProjects().Where(t => t.GoalId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            var linkedTasks = Service.GetAllLiveProjects().Where(t => t.GoalId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 TrashedProject(t);
                 TrashTaskByCompleteOrTrashProject(t.UUID);
             });
 
-            linjiantask = Service.GetAllLiveTasks().Where(t => t.GoalId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = Service.GetAllLiveTasks().Where(t => t.GoalId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 
                     TrashedTask(t);
             });
 
-            linjiantask = this.AllCompletedTasks.Where(t => t.GoalId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = this.AllCompletedTasks.Where(t => t.GoalId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 t.GoalId = string.Empty;
                 t.GoalName = string.Empty;
                 UpdateTask(t);
             });
 
-            linjiantask = Service.GetAllArchivedTasks().Where(t => t.GoalId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = Service.GetAllArchivedTasks().Where(t => t.GoalId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 t.GoalId = string.Empty;
                 t.GoalName = string.Empty;
                 UpdateTask(t);
             });
 
-            linjiantask = Service.GetallCompletedAndArchivedProjects().Where(t => t.GoalId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = Service.GetallCompletedAndArchivedProjects().Where(t => t.GoalId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 t.GoalId = string.Empty;
                 t.GoalName = string.Empty;
@@ -434,22 +434,22 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
         /// </summary>
         public void TrashTaskByCompleteOrTrashProject(string uuid)
         {
-            var linjiantask = this.AllLivedTasks.Where(t => t.ProjectId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            var linkedTasks = this.AllLivedTasks.Where(t => t.ProjectId == uuid).ToList();
+            linkedTasks.ForEach(t =>
                 {
                     TrashedTask(t);
                 });
 
-            linjiantask = this.AllCompletedTasks.Where(t => t.ProjectId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = this.AllCompletedTasks.Where(t => t.ProjectId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 t.ProjectId = string.Empty;
                 t.ProjectName = string.Empty;
                 UpdateTask(t);
             });
 
-            linjiantask = Service.GetAllArchivedTasks().Where(t => t.ProjectId == uuid).ToList();
-            linjiantask.ForEach(t =>
+            linkedTasks = Service.GetAllArchivedTasks().Where(t => t.ProjectId == uuid).ToList();
+            linkedTasks.ForEach(t =>
             {
                 t.ProjectId = string.Empty;
                 t.ProjectName = string.Empty;
