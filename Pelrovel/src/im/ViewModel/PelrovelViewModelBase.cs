@@ -331,7 +331,6 @@ namespace Pelrovel.im.ViewModel
         /// <param name="task"></param>
         public virtual void TranshTask(Task task)
         {
-            AllTaskList.IndexOf(task);
             // Removal uses the item's equality, so the instance passed in must match the one in
             // the list.
             AllTaskList.Remove(task);
@@ -372,7 +371,6 @@ namespace Pelrovel.im.ViewModel
 
         public virtual void UnTranshTask(Task task)
         {
-            AllTaskList.IndexOf(task);
             AllTaskList.Remove(task);
 
             if (_tasks != null) _tasks.Remove(task);
@@ -425,7 +423,6 @@ namespace Pelrovel.im.ViewModel
 
         public virtual void CompleteTask(Task task)
         {
-            AllTaskList.IndexOf(task);
             AllTaskList.Remove(task);
 
             //用户有可能关闭了"show empty headers"功能，故需这么检查一下；

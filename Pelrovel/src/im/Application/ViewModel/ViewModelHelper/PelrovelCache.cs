@@ -203,7 +203,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
             var reviewtime = userinfo.DailyReviewTimes.Split(',').ToList();
 
 
-            int nowindex = Convert.ToInt32((int)(DateTime.Now.DayOfWeek));
+            int nowindex = (int)DateTime.Now.DayOfWeek;
 
 
 
@@ -241,7 +241,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
             }
 
             // Recomputed because the planning branch shifted nowindex.
-            nowindex = Convert.ToInt32((int)(DateTime.Now.DayOfWeek));
+            nowindex = (int)DateTime.Now.DayOfWeek;
 
             if (reviewtime.Count >= (nowindex == 0 ? 7 : nowindex))
             {
