@@ -248,6 +248,8 @@ namespace Pelrovel.im.ViewModel
         /// <param name="aimTask"></param>
         public void HandlerRemoveTask(Task aimTask)
         {
+            int idx = _oriTasks.IndexOf(aimTask) - 1;
+            _currentTask = idx < 0 ? null : _oriTasks[idx];
             _oriTasks.Remove(aimTask);
             MoveToTargetTask(true);
         }
