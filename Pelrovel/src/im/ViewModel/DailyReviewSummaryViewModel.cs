@@ -171,12 +171,14 @@ namespace Pelrovel.im.ViewModel
             if (drModel != null)
             {
                 Notes = drModel.Notes;
-                Score = drModel.Rate;
+                _score = drModel.Rate;
+                RaisePropertyChanged(() => Score);
                 CurrSummaryInfo = drModel.Notes;
             }
             else
             {
-                Score = 0;
+                _score = 0;
+                RaisePropertyChanged(() => Score);
                 Notes = string.Empty;
                 CurrSummaryInfo = string.Empty;
             }
