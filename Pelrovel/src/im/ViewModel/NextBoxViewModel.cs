@@ -172,7 +172,8 @@ namespace Pelrovel.im.ViewModel
                 var oKey = _groupCacheDic.FirstOrDefault(kv => kv.Value.Any(t => t.UUID == task.UUID)).Key;
 
                 _tasks = Service.GetAllLiveTasks().Where(t => t.Attribute == "next" && t.Actived &&
-                    t.HiddenAt == 0).ToList();
+                    t.HiddenAt == 0 && t.DataType == "task"
+                    && !MainViewModel.PelrovelCache.AllProjects.Any(p => p.UUID == t.ProjectId && p.Status == Default.INACTIVE)).ToList();
                 _tasks.LoadSubtasksForTaskList();
                 _tasks.LoadExtraAttributeForTaskList(contexts, projects);
                 _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
@@ -497,16 +498,18 @@ namespace Pelrovel.im.ViewModel
 
         protected Dictionary<string, List<Task>> GroupByOne()
         {
-            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
-            && t.Actived).ToList();
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t != null && t.Attribute == "next"
+            && t.Actived && t.CompletedAt == 0 && t.TrashedAt == 0 && t.DataType == "task"
+            && !MainViewModel.PelrovelCache.AllProjects.Any(p => p.UUID == t.ProjectId && p.Status == Default.INACTIVE)).ToList();
             _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
             return _groupCacheDic;
         }
 
         protected Dictionary<string, List<Task>> GroupByAll()
         {
-            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t.Attribute == "next"
-            && t.Actived).ToList();
+            _tasks = MainViewModel.PelrovelCache.AllLivedTasks.Where(t => t != null && t.Attribute == "next"
+            && t.Actived && t.CompletedAt == 0 && t.TrashedAt == 0 && t.DataType == "task"
+            && !MainViewModel.PelrovelCache.AllProjects.Any(p => p.UUID == t.ProjectId && p.Status == Default.INACTIVE)).ToList();
             _groupCacheDic = _currentGroupByFunc.Invoke(_tasks);
             return _groupCacheDic;
         }
