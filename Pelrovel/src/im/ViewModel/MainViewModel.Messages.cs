@@ -270,6 +270,11 @@ namespace Pelrovel.im.ViewModel
                 ResetCount();
 
                 List<Task> tempTask = new List<Task>(tasks);
+                if (_RefreshOpenedViewWorker.IsBusy)
+                {
+                    _refreshPendingTasks.AddRange(tempTask);
+                    return;
+                }
                 _RefreshOpenedViewWorker.RunWorkerAsync(tempTask);
             });
 
@@ -300,7 +305,7 @@ namespace Pelrovel.im.ViewModel
                 {
                     Comments.Add(new Comment
                     {
-                        Name = _contacts.FirstOrDefault(p => p.UserID == comment.UserID).Name,
+                        Name = _contacts.Where(p => p.UserID == comment.UserID).Select(p => p.Name).FirstOrDefault() ?? comment.UserID,
                         Content = comment.Content,
                         DateTime = DateUtils.ConvertToDateTime(comment.UpdatedAt)
                     });

@@ -413,6 +413,11 @@ namespace Pelrovel.im.ViewModel
             _RefreshOpenedViewWorker.RunWorkerCompleted += (sender, e) =>
             {
                 OpenedView.RefreshWithRemb();
+                if (_refreshPendingTasks.Count > 0)
+                {
+                    _RefreshOpenedViewWorker.RunWorkerAsync(new List<Pelrovel.DataAccess.Task>(_refreshPendingTasks));
+                    _refreshPendingTasks.Clear();
+                }
             };
 
 

@@ -631,6 +631,7 @@ namespace Pelrovel.im.ViewModel
         private BackgroundWorker _refreshMainViewWorker; //专门给MainViewModel用来刷新主界面的工作者
 
         private BackgroundWorker _RefreshOpenedViewWorker;//用来刷新当前View的数据
+        private List<Pelrovel.DataAccess.Task> _refreshPendingTasks = new List<Pelrovel.DataAccess.Task>();//tasks that arrive while _RefreshOpenedViewWorker is busy
 
         public bool IsOpen
         {
