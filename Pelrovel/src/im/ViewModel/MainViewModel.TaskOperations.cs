@@ -178,7 +178,7 @@ namespace Pelrovel.im.ViewModel
                     }
                 }
 
-            })).BeginInvoke(null, null);
+            })).Invoke();
 
             _taskList.RemoveAll(task => tasks.Any(t => t.UUID == task.UUID));
             _completedTaskList.AddRange(tasks);
@@ -333,7 +333,7 @@ namespace Pelrovel.im.ViewModel
 
         public void DeleteTasks(List<Task> tasks)
         {
-            List<Task> repeatTasks = tasks.Where(t => t.DataType != "project" && string.IsNullOrWhiteSpace(t.RepeatMode)).ToList();
+            List<Task> repeatTasks = tasks.Where(t => t.DataType != "project").ToList();
 
             _taskList.RemoveAll(task => tasks.Any(t => t.UUID == task.UUID));
             _completedTaskList.RemoveAll(task => tasks.Any(t => t.UUID == task.UUID));
