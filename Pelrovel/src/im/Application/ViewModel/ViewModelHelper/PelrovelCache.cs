@@ -377,6 +377,7 @@ namespace Pelrovel.im.Application.ViewModel.ViewModelHelper
 			}
 			cachedproject.TrashedAt = task.TrashedAt;
 			AllLivedTasks.Remove(cachedproject);
+            AllProjects.RemoveAll(p => p.UUID == task.UUID);
             AllTrashedTasks.Add(cachedproject);
 
 		}
